@@ -134,92 +134,92 @@ using UnityEngine;
     /// Static accessors read the shared asset on every call, so edits to the asset show up on the
     /// next read without caching.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string HelmGizmoActivation => Data.helmGizmoActivation;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string HelmWarning => Data.helmWarning;
+    public static string HelmGizmoActivation => Data.helmGizmoActivation;
+    public static string HelmWarning => Data.helmWarning;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string Click => Data.click;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string Enter => Data.enter;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string InputField=> Data.inputField;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string Negative => Data.negative;
+    public static string Click => Data.click;
+    public static string Enter => Data.enter;
+    public static string InputField=> Data.inputField;
+    public static string Negative => Data.negative;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string InsideTerminalLoop => Data.insideTerminalLoop;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TerminalEnter => Data.terminalEnter;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TerminalLeave => Data.terminalLeave;
+    public static string InsideTerminalLoop => Data.insideTerminalLoop;
+    public static string TerminalEnter => Data.terminalEnter;
+    public static string TerminalLeave => Data.terminalLeave;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string PowerTerminalModuleOn => Data.powerTerminalModuleOn;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string PowerTerminalModuleOff => Data.powerTerminalModuleOff;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string PowerTerminalAbilityOn => Data.powerTerminalAbilityOn;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string PowerTerminalAbilityOff => Data.powerTerminalAbilityOff;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string PowerTerminalAddPower => Data.powerTerminalAddPower;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string PowerTerminalRemovePower => Data.powerTerminalRemovePower;
+    public static string PowerTerminalModuleOn => Data.powerTerminalModuleOn;
+    public static string PowerTerminalModuleOff => Data.powerTerminalModuleOff;
+    public static string PowerTerminalAbilityOn => Data.powerTerminalAbilityOn;
+    public static string PowerTerminalAbilityOff => Data.powerTerminalAbilityOff;
+    public static string PowerTerminalAddPower => Data.powerTerminalAddPower;
+    public static string PowerTerminalRemovePower => Data.powerTerminalRemovePower;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefenseTerminalShieldRotate => Data.defenseTerminalShieldRotate;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefenseTerminalShieldChargeLoop => Data.defenseTerminalShieldChargeLoop;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefenseTerminalShieldChargeFull => Data.defenseTerminalShieldChargeFull;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefenseTerminalShieldCollapse => Data.defenseTerminalShieldCollapse;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefenseTerminalAbilityOn => Data.defenseTerminalAbilityOn;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefenseTerminalAbilityOff => Data.defenseTerminalAbilityOff;
+    public static string DefenseTerminalShieldRotate => Data.defenseTerminalShieldRotate;
+    public static string DefenseTerminalShieldChargeLoop => Data.defenseTerminalShieldChargeLoop;
+    public static string DefenseTerminalShieldChargeFull => Data.defenseTerminalShieldChargeFull;
+    public static string DefenseTerminalShieldCollapse => Data.defenseTerminalShieldCollapse;
+    public static string DefenseTerminalAbilityOn => Data.defenseTerminalAbilityOn;
+    public static string DefenseTerminalAbilityOff => Data.defenseTerminalAbilityOff;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string GalaxyMapZoomIn => Data.galaxyMapZoomIn;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string GalaxyMapZoomOut => Data.galaxyMapZoomOut;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string GalaxyMapTargetOrbitChanged => Data.galaxyMapTargetOrbitChanged;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string GalaxyMapVoidJumpTargetLocked => Data.galaxyMapVoidJumpTargetLocked;
+    public static string GalaxyMapZoomIn => Data.galaxyMapZoomIn;
+    public static string GalaxyMapZoomOut => Data.galaxyMapZoomOut;
+    public static string GalaxyMapTargetOrbitChanged => Data.galaxyMapTargetOrbitChanged;
+    public static string GalaxyMapVoidJumpTargetLocked => Data.galaxyMapVoidJumpTargetLocked;
 
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TacticalTerminalCombatMenuPress => Data.tacticalTerminalCombatMenuPress;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TacticalTerminalScanMenuPress => Data.tacticalTerminalScanMenuPress;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TacticalTerminalScanStart => Data.tacticalTerminalScanStart;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TacticalTerminalScanStop => Data.tacticalTerminalScanStop;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TacticalTerminalTargetLocked => Data.tacticalTerminalTargetLocked;
+    public static string TacticalTerminalCombatMenuPress => Data.tacticalTerminalCombatMenuPress;
+    public static string TacticalTerminalScanMenuPress => Data.tacticalTerminalScanMenuPress;
+    public static string TacticalTerminalScanStart => Data.tacticalTerminalScanStart;
+    public static string TacticalTerminalScanStop => Data.tacticalTerminalScanStop;
+    public static string TacticalTerminalTargetLocked => Data.tacticalTerminalTargetLocked;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string OxygenAlarm => Data.oxygenAlarm;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TooFarFromShipAlarm => Data.tooFarFromShipAlarm;
+    public static string OxygenAlarm => Data.oxygenAlarm;
+    public static string TooFarFromShipAlarm => Data.tooFarFromShipAlarm;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ActivateJetpack => Data.activateJetpack;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DeactivateJetpack => Data.deactivateJetpack;
+    public static string ActivateJetpack => Data.activateJetpack;
+    public static string DeactivateJetpack => Data.deactivateJetpack;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string RepairProgressionLoop => Data.repairProgressionLoop;
+    public static string RepairProgressionLoop => Data.repairProgressionLoop;
     /// <summary>
     /// The defect input cue is grouped with the repair loop here, not with the defect fields above.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DefectCorrectInput => Data.defectCorrectInput;
+    public static string DefectCorrectInput => Data.defectCorrectInput;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string MissionAccepted => Data.missionAccepted;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string MissionStepCompleted => Data.missionStepCompleted;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string MissionCompleted => Data.missionCompleted;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string MissionFailed => Data.missionFailed;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ObjectiveMarker => Data.objectiveMarker;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string MissionWaitDurationCountdown => Data.missionWaitDurationCountdown;
+    public static string MissionAccepted => Data.missionAccepted;
+    public static string MissionStepCompleted => Data.missionStepCompleted;
+    public static string MissionCompleted => Data.missionCompleted;
+    public static string MissionFailed => Data.missionFailed;
+    public static string ObjectiveMarker => Data.objectiveMarker;
+    public static string MissionWaitDurationCountdown => Data.missionWaitDurationCountdown;
     /// <summary>
     /// The first-wave cue is exposed alongside the mission events.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string FirstWaveStarted => Data.firstWaveStarted;
+    public static string FirstWaveStarted => Data.firstWaveStarted;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TurretPowerTurnedOn => Data.turretPowerTurnedOn;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TurretPowerTurnedOff => Data.turretPowerTurnedOff;
+    public static string TurretPowerTurnedOn => Data.turretPowerTurnedOn;
+    public static string TurretPowerTurnedOff => Data.turretPowerTurnedOff;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string OutOfAmmo => Data.outOfAmmo;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string LowAmmoWarning => Data.lowAmmoWarning;
+    public static string OutOfAmmo => Data.outOfAmmo;
+    public static string LowAmmoWarning => Data.lowAmmoWarning;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string DryFire => Data.dryFire;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string TransferToReservoirLoop => Data.transferToReservoirLoop;
+    public static string DryFire => Data.dryFire;
+    public static string TransferToReservoirLoop => Data.transferToReservoirLoop;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string BulletAmmoInserted => Data.bulletAmmoInserted;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string BulletAmmoRemoved => Data.bulletAmmoRemoved;
+    public static string BulletAmmoInserted => Data.bulletAmmoInserted;
+    public static string BulletAmmoRemoved => Data.bulletAmmoRemoved;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadNormalStart => Data.reloadNormalStart;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadNormalLoop => Data.reloadNormalLoop;
+    public static string ReloadNormalStart => Data.reloadNormalStart;
+    public static string ReloadNormalLoop => Data.reloadNormalLoop;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadSuccessStart => Data.reloadSuccessStart;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadSuccessLoop => Data.reloadSuccessLoop;
+    public static string ReloadSuccessStart => Data.reloadSuccessStart;
+    public static string ReloadSuccessLoop => Data.reloadSuccessLoop;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadFailStart => Data.reloadFailStart;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadFailLoop => Data.reloadFailLoop;
+    public static string ReloadFailStart => Data.reloadFailStart;
+    public static string ReloadFailLoop => Data.reloadFailLoop;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string ReloadCompleted => Data.reloadCompleted;
+    public static string ReloadCompleted => Data.reloadCompleted;
 
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string BatteryChargedShot => Data.batteryChargedShot;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string BatteryAmmoInserted => Data.batteryAmmoInserted;
-    [MethodImpl(MethodImplOptions.NoInlining)] public static string BatteryAmmoRemoved => Data.batteryAmmoRemoved;
+    public static string BatteryChargedShot => Data.batteryChargedShot;
+    public static string BatteryAmmoInserted => Data.batteryAmmoInserted;
+    public static string BatteryAmmoRemoved => Data.batteryAmmoRemoved;
     
 }

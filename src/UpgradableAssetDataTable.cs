@@ -73,7 +73,7 @@ public class UpgradableAssetDataTable : DataTable<UpgradableAssetDataTable>
             // Assets without a crafting recipe are dropped, so the result can be shorter than the
             // input or empty.
             return allAssociatedAssets
-                .Select(e => Data.KeyableItemSetDataTable.GetCraftingRecipeGUID(e))
+                .Select(e => KeyableItemSetDataTable.Data.GetCraftingRecipeGUID(e))
                 .Where(e => e.HasValue).Select(e => new GUIDUnion(e.Value)).ToArray();
         }
 
