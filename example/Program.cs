@@ -3,7 +3,7 @@
 using CG.Space;
 using UnityEngine;
 
-static class Program
+static partial class Program
 {
     static int Main()
     {
