@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using SYSALIN.Profile;
 using ResourceAssets;
 using Unity.Services.CloudSave;
+using Unity.Services.Core;
 using UnityEngine;
 
 namespace SYSALIN.Cloud

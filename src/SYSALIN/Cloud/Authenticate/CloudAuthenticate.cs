@@ -229,8 +229,8 @@ namespace SYSALIN.Cloud.Authenticate {
             Debug.Log("signed in");
             // Throws if no Steam login was started, since logInTask is then null, and also if the
             // task was already resolved.
-            logInTask.SetResult(true);
             IsAuthenticated = true;
+            logInTask.SetResult(true);
         }
     }
 }
