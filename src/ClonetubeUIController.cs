@@ -197,9 +197,28 @@ public class ClonetubeUIController : MonoBehaviour
     public void Setup()
     {
         
+        var root = GetComponent<UIDocument>().rootVisualElement;
+        _mainState = root.Q<StateVE>(CLONETUBE);
+        _doorState = root.Q<StateVE>(DOOR_STATE);
+        _efficiency = root.Q<Label>(EFFICIENCY);
+        _biomass = root.Q<Label>(BIOMASS);
+        _enhancement = root.Q<Label>("clonetube-enhancement");
+        _defects = root.Q<Label>("clonetube-defects");
+        _ring = root.Q("clonetube-ring");
+        _heartBeatAnchor = root.Q("clonetube-heartbeat");
+        _histogramAnchor = root.Q("clonetube-histogram");
+        _meterMask = root.Q("clonetube-meter-mask");
+        _meterFill = root.Q("clonetube-meter-fill");
+        _unlockAnchor = root.Q("clonetube-unlock");
+        _stats = root.Q("clonetube-stats");
+        // Sprite strips of 8 frames, 64 px apart, stepped every 100 ms.
+        _heartbeatAnimation = new RepeatedScheduledAnimation(_heartBeatAnchor, i => _heartBeatAnchor.style.left = -i * _heartbeatAnimation.StepSize, 8, 100, 64);
+        _histogramAnimation = new RepeatedScheduledAnimation(_histogramAnchor, i => _histogramAnchor.style.left = -i * _histogramAnimation.StepSize, 8, 100, 64);
+        
         _initialized = true;
         _biomassAmount = new EventVariable<int>();
         _animationsActive = new EventVariable<bool>(false);
+        _animationsActive.OnValueChanged += OnAnimationActiveChanged;
         
         // The efficiency label reads the biomass variable. It shows 0.0% while animations are off,
         // and negative values are clamped to zero. Example: 0.425 gives "42.5%".
@@ -281,6 +300,7 @@ public class ClonetubeUIController : MonoBehaviour
             {
                 _hasLeftOnce = true;
                 _localPlayerInClonetube = true;
+                SetAnimationState(true);
             }
             
             if (!active && _localPlayerInClonetube == false && _hasLeftOnce)

@@ -18,18 +18,17 @@ public class ClonetubeUIEvents
         }
     }
     
-    public Channel<bool> OnLocalOccupantChanged;
-    public Channel<float> OnLocalPlayerEntered;
-    public Channel<float> OnLocalPlayerHealthMeterUpdated;
-    public Channel<int> OnEfficiencyUpdated;
-    public Channel<List<FloatModifier>> OnModifiersUpdated;
+    public Channel<bool> OnLocalOccupantChanged = new();
+    public Channel<float> OnLocalPlayerEntered = new();
+    public Channel<float> OnLocalPlayerHealthMeterUpdated = new();
+    public Channel<int> OnEfficiencyUpdated = new();
+    public Channel<List<FloatModifier>> OnModifiersUpdated = new();
     
     /// <summary>
-    /// Only the occupant channel is cleared. It is read through _instance directly, so calling this
-    /// before Instance was ever touched throws.
+    /// Only the occupant channel is cleared.
     /// </summary>
     public static void Reset()
     {
-        _instance.OnLocalOccupantChanged.ClearAll();
+        Instance.OnLocalOccupantChanged.ClearAll();
     }
 }

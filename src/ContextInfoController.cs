@@ -35,7 +35,7 @@ using UnityEngine.UIElements;
 
 public class ContextInfoController : ToolClasses.Singleton<ContextInfoController>
 {
-    public static TooltipBaseVE SharedContextInfoVe;
+    public static TooltipBaseVE SharedContextInfoVe = new TooltipBaseVE();
     [SerializeField] public LocalizedStringTable LocalizationData;
     
     public AutoUnsubscribeCollection _listeners = new();
@@ -105,6 +105,7 @@ public class ContextInfoController : ToolClasses.Singleton<ContextInfoController
         {
             LocalPlayer.Instance.InteractionModeChanged -= ModeChanged;
         }
+        _listeners.Dispose();
         
         // On destroy, the mutator key is removed from the local Photon player's custom properties
         // if it is present.

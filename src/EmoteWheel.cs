@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using UI.Core.Audio;
 using UI.Ping;
@@ -19,6 +20,7 @@ public class EmoteWheel : MonoBehaviour, IWheelMenu
 
     public UIDocument doc;
     public RadialSelectionMenuVE radialMenu;
+    public int selectedIndex = -1;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Awake()
@@ -50,6 +52,7 @@ public class EmoteWheel : MonoBehaviour, IWheelMenu
         radialMenu.style.position = Position.Absolute;
         radialMenu.Init((index, ve) =>
         {
+            selectedIndex = index;
         });
         // Waits one frame so that GameplayManager and its UI root exist before the menu is added.
         yield return new WaitForEndOfFrame();
@@ -67,8 +70,9 @@ public class EmoteWheel : MonoBehaviour, IWheelMenu
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Close(out object selection)
     {
-        // No selection is ever reported out of this method.
-        selection = null;
+        // The chosen slot's emote is reported, or null when no slot was chosen since the last Close.
+        selection = selectedIndex < 0 ? null : GetSelectedEmotes().ElementAtOrDefault(selectedIndex);
+        selectedIndex = -1;
 
         // Close can run before Start has created the menu, so a missing menu is skipped.
         if (radialMenu == null || radialMenu.style == null)

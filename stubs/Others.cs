@@ -7,3 +7,6 @@ namespace FMODUnity
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class EventRefAttribute : UnityEngine.PropertyAttribute { }
 }
+
+namespace Cinemachine { }
+namespace DG.Tweening { }

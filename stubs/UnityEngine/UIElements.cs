@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine.UIElements
 {
-    public class VisualElement
+    public partial class VisualElement
     {
         readonly List<VisualElement> _children = new List<VisualElement>();
         readonly List<string> _classes = new List<string>();
@@ -21,9 +21,11 @@ namespace UnityEngine.UIElements
 
         public void Add(VisualElement child)
         {
+            if (contentContainer != this) { contentContainer.Add(child); return; }
             child.parent?._children.Remove(child);
             child.parent = this;
             _children.Add(child);
+            child.SetPanel(panel);
         }
 
         public void Remove(VisualElement child)
@@ -31,6 +33,7 @@ namespace UnityEngine.UIElements
             if (child?.parent != this) throw new ArgumentException("The element is not a child of this element.");
             _children.Remove(child);
             child.parent = null;
+            child.SetPanel(null);
         }
 
         public void RemoveFromHierarchy() => parent?.Remove(this);

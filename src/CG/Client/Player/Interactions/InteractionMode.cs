@@ -1,0 +1,4 @@
+namespace CG.Client.Player.Interactions
+{
+    public enum InteractionMode { None, Interacting }
+}
