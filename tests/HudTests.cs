@@ -5,6 +5,7 @@ using System.Reflection;
 using CG;
 using CG.Client;
 using CG.DataTable;
+using CG.GameLoopStateMachine;
 using Gameplay;
 using Gameplay.Utilities;
 using Photon.Pun;
@@ -201,6 +202,8 @@ public class HudTests : EngineTest
         Assert.Equal(handlers, ModeHandlers(player));
         PhotonNetwork.LocalPlayer.CustomProperties["CUSTOM_MUTATOR_KEY"] = 1;
         UnityEngine.Object.Destroy(info.gameObject);
+        GameLoopStateMachine.ChangeState(new StateGameController());
+        GameLoopStateMachine.ChangeState(null);
         Assert.False(PhotonNetwork.LocalPlayer.CustomProperties.ContainsKey("CUSTOM_MUTATOR_KEY"));
         Assert.Equal(0, ModeHandlers(player));
     }

@@ -13,7 +13,7 @@ namespace Photon.Realtime
 {
     public class Player
     {
-        public Hashtable CustomProperties { get; internal set; } = new Hashtable();
+        public Hashtable CustomProperties { get; } = new Hashtable();
     }
 }
 

@@ -30,6 +30,7 @@ namespace UnityEngine.UIElements
 
         public void Remove(VisualElement child)
         {
+            if (contentContainer != this) { contentContainer.Remove(child); return; }
             if (child?.parent != this) throw new ArgumentException("The element is not a child of this element.");
             _children.Remove(child);
             child.parent = null;
