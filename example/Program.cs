@@ -20,6 +20,7 @@ static partial class Program
         menu.AddComponent<MainMenu>();
         var menuBase = menu.AddComponent<MainMenuBase>();
         BuildCloud();
+        BuildHud();
 
         for (int frame = 0; frame < 10; frame++)
             PlayerLoop.RunFrame();
