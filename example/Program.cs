@@ -19,6 +19,7 @@ static partial class Program
         var menu = new GameObject("Main Menu");
         menu.AddComponent<MainMenu>();
         var menuBase = menu.AddComponent<MainMenuBase>();
+        BuildSteam();
 
         for (int frame = 0; frame < 10; frame++)
             PlayerLoop.RunFrame();

@@ -116,6 +116,9 @@ public class PlayerInputSystem : Opsive.Shared.Input.PlayerInput
 
     public void LoadCustomKeybinds()
     {
+        string path = LocalSaveHelper.PATH + LocalSaveHelper.CUSTOM_KEYBINDS;
+        if (System.IO.File.Exists(path))
+            m_PlayerInput.actions.LoadBindingOverridesFromJson(System.IO.File.ReadAllText(path));
     }
 
     public void LateUpdate()

@@ -60,10 +60,14 @@ public class SteamService : Singleton<SteamService>
         onUserStatsStoredCallback = Callback<UserStatsStored_t>.Create(OnUserStatsStored);
         onUserAchievementStoredCallback = Callback<UserAchievementStored_t>.Create(OnUserAchievementStored);
         onUserStatsReceivedCallback = Callback<UserStatsReceived_t>.Create(OnUserStatsReceived);
+        UnityEngine.SceneManagement.SceneManager.activeSceneChanged += OnSceneChanged;
+        CG.GameLoopStateMachine.GameLoopStateMachine.StateChanged += OnGameStateChanged;
     }
 
     public void OnDestroy()
     {
+        UnityEngine.SceneManagement.SceneManager.activeSceneChanged -= OnSceneChanged;
+        CG.GameLoopStateMachine.GameLoopStateMachine.StateChanged -= OnGameStateChanged;
         if(SteamManager.Initialized)
         {
             SteamManager.Instance.Dispose();
@@ -101,7 +105,7 @@ public class SteamService : Singleton<SteamService>
         _textCompleted?.Invoke(pchText);
     }
 
-    public bool IsMainMenu() => CG.GameLoopStateMachine.IsMainMenu;
+    public bool IsMainMenu() => CG.GameLoopStateMachine.GameLoopStateMachine.IsMainMenu;
 
     public void CheckIfJoinOtherLobby()
     {
@@ -116,9 +120,9 @@ public class SteamService : Singleton<SteamService>
         // set JoiningGame before it is read.
         SteamAPI.RunCallbacks();
 
-        // JoiningGame is set by OnLobbyInvite and cleared by LobbyLoggedIn(true), so only a
-        // pending invite gets past this check.
-        bool completed = JoiningGame;
+        // JoiningGame is set by OnLobbyInvite. The join counts as completed only once the invited
+        // lobby is the current one, so a pending invite survives the trip to the main menu.
+        bool completed = JoiningGame && (ulong)CurrentLobbyId == joinGameId;
 
         if (!completed)
         {
@@ -284,7 +288,7 @@ public class SteamService : Singleton<SteamService>
     /// </summary>
     public void ShowInvite(CSteamID userId, CSteamID lobbyId)
     {
-        CG.GameLoopStateMachine.InvokeOneShotCall(() =>
+        CG.GameLoopStateMachine.GameLoopStateMachine.InvokeOneShotCall(() =>
         {
             AppManager.Instance.OpenSteamDialog(steamInvitePrefab, new SteamInviteDialogConfiguration()
             {

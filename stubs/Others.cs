@@ -7,3 +7,53 @@ namespace FMODUnity
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class EventRefAttribute : UnityEngine.PropertyAttribute { }
 }
+
+namespace TMPro { }
+
+namespace DapperDino.UMT.Lobby.Networking { }
+
+namespace RSG
+{
+    public enum PromiseState { Pending, Rejected, Resolved }
+
+    public interface IPromise
+    {
+        PromiseState CurState { get; }
+        IPromise Then(Action onResolved);
+        IPromise Catch(Action<Exception> onRejected);
+    }
+
+    // A promise without a value: settled once, by Resolve or Reject; handlers added later still run.
+    public class Promise : IPromise
+    {
+        Action _resolved;
+        Action<Exception> _rejected;
+        Exception _error;
+
+        public PromiseState CurState { get; private set; }
+
+        public void Resolve() => Settle(PromiseState.Resolved, null);
+        public void Reject(Exception ex) => Settle(PromiseState.Rejected, ex);
+
+        void Settle(PromiseState state, Exception error)
+        {
+            if (CurState != PromiseState.Pending)
+                throw new InvalidOperationException("The promise is already " + CurState + ".");
+            CurState = state;
+            _error = error;
+            if (error == null) _resolved?.Invoke(); else _rejected?.Invoke(error);
+        }
+
+        public IPromise Then(Action onResolved)
+        {
+            if (CurState == PromiseState.Resolved) onResolved(); else _resolved += onResolved;
+            return this;
+        }
+
+        public IPromise Catch(Action<Exception> onRejected)
+        {
+            if (CurState == PromiseState.Rejected) onRejected(_error); else _rejected += onRejected;
+            return this;
+        }
+    }
+}
