@@ -38,7 +38,6 @@ namespace UnityEngine.InputSystem
         public static IReadOnlyList<InputDevice> devices => _devices;
 
         public static InputDevice GetDeviceById(int deviceId) => _devices.FirstOrDefault(d => d.deviceId == deviceId);
-        public static void RemoveDevice(InputDevice device) => _devices.Remove(device);
 
         // For the host: a device whose layout is its name, with one control per name.
         public static InputDevice AddDevice(string name, params string[] controls)
