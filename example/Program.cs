@@ -21,6 +21,7 @@ static partial class Program
         var menuBase = menu.AddComponent<MainMenuBase>();
         BuildCloud();
         BuildHud();
+        BuildSteam();
 
         for (int frame = 0; frame < 10; frame++)
             PlayerLoop.RunFrame();
