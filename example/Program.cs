@@ -22,6 +22,7 @@ static partial class Program
         BuildCloud();
         BuildHud();
         BuildSteam();
+        BuildMenu();
 
         for (int frame = 0; frame < 10; frame++)
             PlayerLoop.RunFrame();

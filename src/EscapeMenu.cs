@@ -68,6 +68,7 @@ public class EscapeMenu : MenuScreen
     public override void OnInitialize()
     {
         m_doc = UIDoc;
+        _rootObject = Root;
 
         _lobbyPanel = new LobbyPanel(this, _rootObject.Q<VisualElement>("lobby-panel"));
         StartCoroutine(WaitForClientGame());
@@ -198,8 +199,6 @@ public class EscapeMenu : MenuScreen
 
         _rootObject.Q<TextField>("player").SetValueWithoutNotify($"Player #{LocalPlayer.Instance.GetPlayerNumber()}");
 
-        _rootObject.Q<Button>("home-btn").RegisterCallback<ClickEvent>((_) => RequestExitMenu());
-
         _rootObject.Q<Button>("resume-game").RegisterCallback<ClickEvent>((_) => RequestExitMenu());
         _rootObject.Q<Button>("resume-game-return-arrow").RegisterCallback<ClickEvent>((_) => RequestExitMenu());
 
@@ -252,6 +251,7 @@ public class EscapeMenu : MenuScreen
     {
         base.OnEnter();
         UIManagerBase<PlayerUIManager>.Instance.EnableUI();
+        if (PhotonNetwork.CurrentRoom != null) _lobbyPanel.OnEnter();
         
         ClientGame.Instance.OnGameStateChanged(OnLocalGameStateChanged);
         OnLocalGameStateChanged(ClientGame.Instance.CurrentPlayerState, ClientGame.Instance.CurrentPlayerState);
@@ -283,9 +283,9 @@ public class EscapeMenu : MenuScreen
                         if (q.panel is not {focusController: { focusedElement: { } focused }} || !q.Contains(focused as VisualElement))
                         {
                             ScrollView sv = q.Q<ScrollView>();
-                            Focusable first = sv.contentContainer.Q<VisualElement>(null, "unity-base-field .unity-base-field__input");
+                            Focusable first = sv.contentContainer.Q<VisualElement>(null, "unity-base-field__input");
                             // Last() throws when the scroll view holds no input fields.
-                            Focusable last = sv.contentContainer.QAll<Focusable>(null, "unity-base-field .unity-base-field__input").Last();
+                            Focusable last = sv.contentContainer.QAll<Focusable>(null, "unity-base-field__input").Last();
 
                             Focusable target = ToolClasses.Input.IsShiftHeld ? last : first;
                             if (target is {focusController: { } focusController})

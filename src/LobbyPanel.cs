@@ -92,6 +92,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
     public void OnExit()
     {
         PhotonNetwork.RemoveCallbackTarget(this);
+        FMODVicePresident.Instance.OnSpeechStateChanged -= SpeechDetected;
 
         foreach (var (_, buddy) in _lobbyBuddies)
         {
@@ -183,10 +184,11 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
             }
         }
 
-        LobbyBuddy buddy = new()
+        LobbyBuddy buddy = new(player.IsLocal)
         {
             Root = _lobbyBuddyPrefab.CloneTree("lobby-buddy")
         };
+        buddy.Bind(player);
         
         // Dictionary.Add throws if this player already has an entry.
         _lobbyBuddies.Add(player, buddy);
@@ -488,7 +490,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
         _listener?.Dispose();
     }
     
-    public class LobbyBuddy
+    public partial class LobbyBuddy : IDisposable
     {
         public VisualElement Root;
         
@@ -608,6 +610,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Dispose()
         {
+            Root.RemoveFromHierarchy();
             _iconAnim.DisposeAll();
             Disposable.NullOut(this);
         }

@@ -11,3 +11,4 @@ namespace UI.Common.Elements { }
 namespace UI.Debug { }
 namespace UI.HelpText { }
 namespace UI.Mutators { }
+namespace CG.Steam { }

@@ -1,8 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using CG.DataTable;
 using PlayFab;
 using PlayFab.ClientModels;
+using Steamworks;
+using SYSALIN.Cloud;
 using ToolClasses;
 using UnityEngine;
 
@@ -13,6 +18,29 @@ public class PlayFabManager : Singleton<PlayFabManager>
 {
     public const int LEADERBOARD_MAX_RESULT_COUNT = 100;
 
+    public bool isLoggedIn;
+    public CSteamID mySteamID;
+
+    /// <summary>
+    /// Logs in with the Steam ID as the custom ID, once Steam runs, then reads the title data.
+    /// </summary>
+    public IEnumerator Start()
+    {
+        while (!SteamManager.Initialized)
+            yield return null;
+        mySteamID = SteamUser.GetSteamID();
+        PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = mySteamID.m_SteamID.ToString(), CreateAccount = true }, result =>
+        {
+            SimpleCloudID.Instance.CloudID = result.PlayFabId;
+            isLoggedIn = true;
+            PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), data =>
+            {
+                foreach (var entry in data.Data)
+                    PlayfabTitleInfoCache.Data[entry.Key] = entry.Value;
+            }, PlayFabGenericErrorHandler("GetTitleData"));
+        }, PlayFabGenericErrorHandler("Login"));
+    }
+
     /// <summary>
     /// The logged-in player's value in a leaderboard of the statistic, or 0 when not listed.
     /// </summary>
@@ -21,4 +49,38 @@ public class PlayFabManager : Singleton<PlayFabManager>
 
     public Action<PlayFabError> PlayFabGenericErrorHandler(string context) =>
         error => Debug.LogError($"[PlayFab] {context} failed: {error.GenerateErrorReport()}");
+
+    /// <summary>
+    /// Calls back with the cloud ID of the Steam user, once logged in.
+    /// </summary>
+    public IEnumerator GetPlayerCloudId(CSteamID steamID, Action<string> callback)
+    {
+        yield return new WaitUntil(() => isLoggedIn);
+        if (steamID == mySteamID)
+        {
+            callback(SimpleCloudID.Instance.GetCloudID());
+            yield break;
+        }
+        PlayFabClientAPI.GetPlayFabIDsFromSteamIDs(new GetPlayFabIDsFromSteamIDsRequest { SteamStringIDs = new List<string> { steamID.m_SteamID.ToString() } },
+            result => callback(result.Data.FirstOrDefault()?.PlayFabId), PlayFabGenericErrorHandler("GetPlayFabIDsFromSteamIDs"));
+    }
+
+    // A title-data list: words separated by commas.
+    static IEnumerable<string> Words(string key) =>
+        PlayfabTitleInfoCache.Data.TryGetValue(key, out var words) ? words.Split(',').Select(w => w.Trim()).Where(w => w != "") : Enumerable.Empty<string>();
+
+    public bool IsNameInappropriate(string name) =>
+        Words("InappropriateWords").Any(w => name.Contains(w, StringComparison.OrdinalIgnoreCase));
+
+    // Each censored word is replaced by asterisks.
+    public string TryCensorShounen(string text) =>
+        Words("CensoredWords").Aggregate(text, (t, w) => Regex.Replace(t, Regex.Escape(w), new string('*', w.Length), RegexOptions.IgnoreCase));
+
+    // Part of the name is hidden by censoring.
+    public bool IsNameHiddenCensored(string text) => text.Contains('*');
+
+    public string GetBuildVersion() => Application.version;
+
+    public List<string> LoadMutatorsFromString(string mutators) =>
+        mutators.Split(',').Select(m => m.Trim()).Where(m => m != "").ToList();
 }

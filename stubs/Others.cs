@@ -9,6 +9,7 @@ namespace FMODUnity
 }
 
 namespace Cinemachine { }
+namespace Kino { }
 namespace DG.Tweening { }
 
 namespace TMPro { }

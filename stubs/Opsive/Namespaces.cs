@@ -2,3 +2,4 @@
 // using. Not Opsive's code.
 namespace Opsive.UltimateCharacterController.Inventory { }
 namespace Opsive.UltimateCharacterController.Objects.CharacterAssist { }
+namespace Opsive.Shared.Events { }

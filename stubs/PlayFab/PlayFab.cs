@@ -1,6 +1,7 @@
 // Stand-in for the PlayFab client SDK. Not Microsoft's code: written from the game's calls. The
 // title's data and leaderboards are kept in memory (PlayFabTitle, filled by the host or a test), and
-// each request is answered on a later frame, as the SDK answers on a later Update.
+// accounts (by custom ID, and the Steam IDs of others) are kept in memory too; each request is
+// answered on a later frame, as the SDK answers on a later Update.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,6 +35,9 @@ namespace PlayFab
     {
         public static readonly Dictionary<string, Dictionary<string, int>> Statistics = new Dictionary<string, Dictionary<string, int>>();
         public static readonly Dictionary<string, string> TitleData = new Dictionary<string, string>();
+        // Accounts: PlayFab ID by custom ID, and by linked Steam ID (the other players').
+        public static readonly Dictionary<string, string> CustomIdAccounts = new Dictionary<string, string>();
+        public static readonly Dictionary<string, string> SteamAccounts = new Dictionary<string, string>();
     }
 
     public static class PlayFabClientAPI
@@ -61,6 +65,28 @@ namespace PlayFab
             Answer(errorCallback, () => resultCallback(new GetTitleDataResult
             {
                 Data = PlayFabTitle.TitleData.Where(d => request.Keys == null || request.Keys.Contains(d.Key)).ToDictionary(d => d.Key, d => d.Value)
+            }));
+
+        // Finds the account of the custom ID, or creates it when asked to; the client is then logged in.
+        public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
+            _answers.Enqueue(() =>
+            {
+                if (!PlayFabTitle.CustomIdAccounts.TryGetValue(request.CustomId, out var id) && request.CreateAccount == true)
+                    PlayFabTitle.CustomIdAccounts[request.CustomId] = id = Guid.NewGuid().ToString("N").Substring(0, 16).ToUpperInvariant();
+                if (id == null)
+                {
+                    errorCallback?.Invoke(new PlayFabError { ErrorMessage = "User not found" });
+                    return;
+                }
+                PlayFabSettings.staticPlayer.PlayFabId = id;
+                resultCallback(new LoginResult { PlayFabId = id });
+            });
+
+        public static void GetPlayFabIDsFromSteamIDs(GetPlayFabIDsFromSteamIDsRequest request, Action<GetPlayFabIDsFromSteamIDsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
+            Answer(errorCallback, () => resultCallback(new GetPlayFabIDsFromSteamIDsResult
+            {
+                Data = request.SteamStringIDs.Where(PlayFabTitle.SteamAccounts.ContainsKey)
+                    .Select(s => new SteamPlayFabIdPair { SteamStringId = s, PlayFabId = PlayFabTitle.SteamAccounts[s] }).ToList()
             }));
 
         static void Answer(Action<PlayFabError> errorCallback, Action reply)
@@ -93,6 +119,33 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardResult
     {
         public List<PlayerLeaderboardEntry> Leaderboard;
+    }
+
+    public class LoginWithCustomIDRequest
+    {
+        public string CustomId;
+        public bool? CreateAccount;
+    }
+
+    public class LoginResult
+    {
+        public string PlayFabId;
+    }
+
+    public class GetPlayFabIDsFromSteamIDsRequest
+    {
+        public List<string> SteamStringIDs;
+    }
+
+    public class SteamPlayFabIdPair
+    {
+        public string SteamStringId;
+        public string PlayFabId;
+    }
+
+    public class GetPlayFabIDsFromSteamIDsResult
+    {
+        public List<SteamPlayFabIdPair> Data;
     }
 
     public class GetTitleDataRequest

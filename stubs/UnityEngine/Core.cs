@@ -56,6 +56,9 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+
+        // The build's version, as the player settings give it; set by the host.
+        public static string version { get; set; } = "";
     }
 
     public struct Resolution
@@ -78,7 +81,8 @@ namespace UnityEngine
 
     public class Sprite : Object { }
     public class Texture : Object { }
-    public class RenderTexture : Texture { }
+    public class RenderTexture : Texture { public void Release() { } }
+    public class Material : Object { }
     public class Camera : Behaviour { }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

@@ -133,6 +133,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => _components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
         public T[] GetComponents<T>() => _components.Where(c => !c.destroyed).OfType<T>().ToArray();
+        public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {

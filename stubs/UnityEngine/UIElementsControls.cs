@@ -64,9 +64,18 @@ namespace UnityEngine.UIElements
     }
 
     // Setting value to a new one sends a ChangeEvent; SetValueWithoutNotify sends none.
+    // A field carries Unity's USS classes, and its input is a child element.
     public abstract class BaseField<TValueType> : BindableElement, INotifyValueChanged<TValueType>
     {
         TValueType _value;
+
+        protected BaseField()
+        {
+            AddToClassList("unity-base-field");
+            var input = new VisualElement();
+            input.AddToClassList("unity-base-field__input");
+            Add(input);
+        }
 
         public virtual TValueType value
         {

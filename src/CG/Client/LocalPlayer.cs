@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using CG.Client.Player;
 using CG.Client.Player.Interactions;
+using CG.GameLoopStateMachine;
+using Photon.Pun;
 using ToolClasses;
 using UnityEngine;
 
@@ -12,6 +16,7 @@ namespace CG.Client
     {
         public StaticEnumerations.PlayerType Type;
         public Clonetube ActiveClonetube;
+        public LookStates LookState;
         Action _onLoaded;
 
         public bool OnLoadedChecked { get; private set; }
@@ -35,6 +40,14 @@ namespace CG.Client
         }
 
         public void SetInteractionMode(InteractionMode mode) => InteractionModeChanged?.Invoke(mode);
+
+        public bool IsGameHost => PhotonNetwork.IsMasterClient;
+
+        public PlayerManager LocalPlayerManager => GetComponent<PlayerManager>();
+
+        public global::Photon.Realtime.Player p_photonPlayer => PhotonNetwork.LocalPlayer;
+
+        public int GetPlayerNumber() => PhotonNetwork.LocalPlayer?.ActorNumber ?? 0;
     }
 
     /// <summary>
@@ -42,16 +55,47 @@ namespace CG.Client
     /// </summary>
     public class ClientGame : Singleton<ClientGame>
     {
+        readonly Dictionary<Delegate, EventSubscription> _ownSubscriptions = new Dictionary<Delegate, EventSubscription>();
+
         public LocalPlayer LocalPlayer => LocalPlayer.Instance;
+
+        public ClientState CurrentPlayerState => GameLoopStateMachine.GameLoopStateMachine.CurrentState as ClientState;
+
+        public void ChangeState(ClientState state) => GameLoopStateMachine.GameLoopStateMachine.ChangeState(state);
+
+        /// <summary>
+        /// Changes to the state unless it is current already; refused while the player is in no
+        /// client state (outside the game).
+        /// </summary>
+        public bool TriggerStateChange(ClientState state)
+        {
+            if (CurrentPlayerState == state)
+                return true;
+            if (CurrentPlayerState == null)
+                return false;
+            ChangeState(state);
+            return true;
+        }
 
         /// <summary>
         /// Calls handler(previous, next) on each later game-state change; the subscription goes into
-        /// listeners, whose Dispose ends it.
+        /// listeners, whose Dispose ends it. Without listeners, a handler is subscribed once and
+        /// stays until this game ends.
         /// </summary>
-        public void OnGameStateChanged(Action<GameLoopStateMachine.IState, GameLoopStateMachine.IState> handler, AutoUnsubscribeCollection listeners = null)
+        public void OnGameStateChanged(Action<IState, IState> handler, AutoUnsubscribeCollection listeners = null)
         {
+            if (listeners == null && _ownSubscriptions.ContainsKey(handler))
+                return;
             var subscription = new EventSubscription(new EventListener(handler), new StateChanges());
+            if (listeners == null)
+                _ownSubscriptions[handler] = subscription;
             listeners?.Add(subscription);
+        }
+
+        void OnDestroy()
+        {
+            foreach (var subscription in _ownSubscriptions.Values)
+                subscription.Unsubscribe();
         }
 
         class StateChanges : IEventSource

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine.UIElements;
 
 namespace UI.Core
@@ -16,6 +17,18 @@ namespace UI.Core
             State = open ? ControlState.Open : ControlState.Closed;
             EnableInClassList("open", open);
             EnableInClassList("closed", !open);
+        }
+
+        public Enum EnumState { get; private set; }
+
+        // Any other state: shown by its name in lower case as a class. Without transitions, instant
+        // changes nothing.
+        public void SetState(Enum state, bool instant = false)
+        {
+            if (EnumState != null)
+                RemoveFromClassList(EnumState.ToString().ToLowerInvariant());
+            EnumState = state;
+            AddToClassList(state.ToString().ToLowerInvariant());
         }
     }
 

@@ -1,0 +1,17 @@
+using System;
+
+namespace CG.Type.Sound
+{
+    /// <summary>
+    /// The game's voice and sound hub: who is speaking, by cloud ID.
+    /// </summary>
+    public class FMODVicePresident
+    {
+        public static FMODVicePresident Instance { get; } = new FMODVicePresident();
+
+        public event Action<string, bool> OnSpeechStateChanged;
+
+        // Called by the voice chat when a player starts or stops speaking.
+        public void SpeechStateChanged(string cloudID, bool speaking) => OnSpeechStateChanged?.Invoke(cloudID, speaking);
+    }
+}

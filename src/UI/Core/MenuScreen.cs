@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.Linq;
+using CG;
+using CG.Client;
+using SYSALIN.Cloud;
+using ToolClasses;
+using UnityEngine;
+using UnityEngine.UIElements;
+
+namespace UI.Core
+{
+    /// <summary>
+    /// A screen of the menus, shown by its document. MenuStack initialises it when first opened
+    /// and enters it on each opening; it is updated each frame while it is on top.
+    /// </summary>
+    public abstract class MenuScreen : MonoBehaviour
+    {
+        public UIDocument m_doc;
+        internal bool _initialized;
+
+        public VisualElement Root => m_doc.rootVisualElement;
+
+        public virtual void OnInitialize() { }
+        public virtual void OnEnter() { }
+        public virtual void OnUpdate() { }
+        public virtual bool OnExit(bool force = false) => true;
+        public virtual void SetVisibility(bool visible) { }
+
+        public virtual void RequestExitMenu()
+        {
+            if (OnExit())
+                ExitMenu();
+        }
+
+        public virtual void ExitMenu() => MenuStack.Remove(this);
+
+        public void Update()
+        {
+            if (MenuStack.Current == this)
+                OnUpdate();
+        }
+
+        /// <summary>
+        /// The local member's player type and cloud ID. Nothing writes them to the Steam lobby, so
+        /// they are this client's own.
+        /// </summary>
+        public static (StaticEnumerations.PlayerType, string) ParseCurrentSteamLobbyData() =>
+            (LocalPlayer.Instance ? LocalPlayer.Instance.Type : StaticEnumerations.PlayerType.None, SimpleCloudID.Instance.GetCloudID());
+    }
+
+    public static class MenuStack
+    {
+        static readonly List<MenuScreen> _screens = new List<MenuScreen>();
+
+        public static int Count => _screens.Count;
+        public static MenuScreen Current => _screens.LastOrDefault();
+
+        public static void Push(MenuScreen screen)
+        {
+            _screens.RemoveAll(s => !s || s == screen);
+            _screens.Add(screen);
+            if (!screen._initialized)
+            {
+                screen._initialized = true;
+                screen.OnInitialize();
+            }
+            screen.OnEnter();
+        }
+
+        public static void Remove(MenuScreen screen) => _screens.Remove(screen);
+
+        public static void Clear() => _screens.Clear();
+    }
+
+    /// <summary>
+    /// A manager of a part of the UI, which it shows and hides.
+    /// </summary>
+    public abstract class UIManagerBase<T> : Singleton<T> where T : UIManagerBase<T>
+    {
+        public bool IsUIEnabled { get; private set; }
+
+        public void EnableUI() => SetUI(true);
+        public void DisableUI() => SetUI(false);
+
+        void SetUI(bool enabled)
+        {
+            IsUIEnabled = enabled;
+            var document = GetComponent<UIDocument>();
+            if (document)
+                document.rootVisualElement.SetActive(enabled);
+        }
+    }
+}
