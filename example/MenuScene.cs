@@ -1,10 +1,11 @@
 // The escape menu with its document and the lobby-buddy template, the managers it reads (PlayFab,
-// player UI, overlays with the leave-game screen) and the local player's network side. The game
+// player UI, voice, overlays with the leave-game screen) and the local player's network side. The game
 // is in its pre-game state when the menu is opened.
 using CG.Client;
 using CG.Client.Player;
 using CG.GameLoopStateMachine;
 using CG.Menu;
+using CG.Type.Sound;
 using Photon.Pun;
 using PlayFab;
 using UI;
@@ -20,6 +21,7 @@ static partial class Program
         PlayFabTitle.TitleData["MutatorsInt"] = "LowGravity, DoubleDamage";
         new GameObject("PlayFab").AddComponent<PlayFabManager>();
         new GameObject("Player UI").AddComponent<PlayerUIManager>();
+        new GameObject("Voice").AddComponent<FMODVicePresident>();
         var overlays = new GameObject("Overlays").AddComponent<OverlayManager>();
         overlays.LeaveGameScreenOverlay = new GameObject("Leave Game Screen");
         overlays.LeaveGameScreenOverlay.AddComponent<Overlay>();

@@ -31,7 +31,7 @@ namespace CG
         public class ConfigGroup
         {
             public static readonly ConfigGroup PrivateGames = new ConfigGroup { p_isPrivate = true, p_offlineName = "Private Game", p_playerLimit = 4 };
-            public static readonly ConfigGroup PublicGames = new ConfigGroup { p_offlineName = "Public Game", p_playerLimit = 4 };
+            public static readonly ConfigGroup PublicGames = new ConfigGroup { p_offlineName = "Public Game", p_playerLimit = 8 };
 
             public bool p_isPrivate;
             public string p_offlineName;

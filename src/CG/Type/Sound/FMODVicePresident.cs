@@ -1,14 +1,13 @@
 using System;
+using ToolClasses;
 
 namespace CG.Type.Sound
 {
     /// <summary>
     /// The game's voice and sound hub: who is speaking, by cloud ID.
     /// </summary>
-    public class FMODVicePresident
+    public class FMODVicePresident : Singleton<FMODVicePresident>
     {
-        public static FMODVicePresident Instance { get; } = new FMODVicePresident();
-
         public event Action<string, bool> OnSpeechStateChanged;
 
         // Called by the voice chat when a player starts or stops speaking.
