@@ -38,6 +38,19 @@ namespace UnityEngine.UIElements
         }
 
         public void RemoveFromHierarchy() => parent?.Remove(this);
+
+        // True for this element and every element below it; false for null.
+        public bool Contains(VisualElement child)
+        {
+            for (var e = child; e != null; e = e.parent)
+                if (e == this) return true;
+            return false;
+        }
+
+        public void Clear()
+        {
+            foreach (var child in contentContainer.Children().ToList()) child.RemoveFromHierarchy();
+        }
         public void AddToClassList(string className) { if (!_classes.Contains(className)) _classes.Add(className); }
         public void RemoveFromClassList(string className) => _classes.Remove(className);
         public bool ClassListContains(string className) => _classes.Contains(className);
