@@ -9,17 +9,18 @@ namespace UnityEngine
 
     public static class Debug
     {
-        static void Write(LogType type, object message)
+        // One console line a message; an exception's stack trace goes to the log listeners only.
+        static void Write(LogType type, object message, string stackTrace = "")
         {
             string text = message?.ToString() ?? "Null";
             Console.WriteLine(type == LogType.Log ? text : $"{type}: {text}");
-            Application.RaiseLog(text, type);
+            Application.RaiseLog(text, stackTrace, type);
         }
 
         public static void Log(object message) => Write(LogType.Log, message);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception);
+        public static void LogException(Exception exception) => Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "");
     }
 
     public static class Random
@@ -46,7 +47,7 @@ namespace UnityEngine
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
-        internal static void RaiseLog(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
+        internal static void RaiseLog(string text, string stackTrace, LogType type) => logMessageReceived?.Invoke(text, stackTrace, type);
 
         // Set by the host before first use; by default a folder under the temporary directory.
         public static string persistentDataPath
