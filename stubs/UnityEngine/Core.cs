@@ -35,8 +35,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Max(float a, float b) => a > b ? a : b;
-        public static float Min(float a, float b) => a < b ? a : b;
-        public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
     }
 
     public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer, Android, IPhonePlayer, PS5, XboxOne, Switch }

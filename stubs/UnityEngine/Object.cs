@@ -46,8 +46,6 @@ namespace UnityEngine
             Live.Remove(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target) { }
-
         // Unity's serializer fills serialized fields when it creates an object: null strings become
         // "", arrays empty arrays, lists new lists, [Serializable] classes new instances. Object
         // references and [SerializeReference] fields stay null.
@@ -191,8 +189,6 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent)
         {
@@ -252,7 +248,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine) => routine?.Stop();
         public void StopAllCoroutines() { foreach (var co in PlayerLoop.Coroutines.Where(c => c.owner == this).ToList()) co.Stop(); }
     }
 

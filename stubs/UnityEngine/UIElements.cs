@@ -15,9 +15,7 @@ namespace UnityEngine.UIElements
         public VisualElement parent { get; private set; }
         public IStyle style { get; } = new InlineStyle();
         public bool visible { get; set; } = true;
-        public int childCount => _children.Count;
         public IEnumerable<VisualElement> Children() => _children;
-        public VisualElement this[int index] => _children[index];
 
         public void Add(VisualElement child)
         {
@@ -54,7 +52,6 @@ namespace UnityEngine.UIElements
         public void AddToClassList(string className) { if (!_classes.Contains(className)) _classes.Add(className); }
         public void RemoveFromClassList(string className) => _classes.Remove(className);
         public bool ClassListContains(string className) => _classes.Contains(className);
-        public IEnumerable<string> GetClasses() => _classes;
 
         public void ToggleInClassList(string className)
         {

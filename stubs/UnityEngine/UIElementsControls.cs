@@ -143,7 +143,6 @@ namespace UnityEngine.UIElements
             return asset;
         }
 
-        public TemplateContainer Instantiate() => CloneTree();
 
         public TemplateContainer CloneTree()
         {

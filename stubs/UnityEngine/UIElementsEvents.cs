@@ -12,14 +12,9 @@ namespace UnityEngine.UIElements
 
     public delegate void EventCallback<in TEventType>(TEventType evt);
 
-    public abstract class EventBase : IDisposable
+    public abstract class EventBase
     {
-        public VisualElement target { get; internal set; }
-        public VisualElement currentTarget { get; internal set; }
-        public bool isPropagationStopped { get; private set; }
         internal virtual bool propagates => true;
-        public void StopPropagation() => isPropagationStopped = true;
-        public void Dispose() { }
     }
 
     public abstract class EventBase<T> : EventBase where T : EventBase<T>, new()
@@ -59,8 +54,6 @@ namespace UnityEngine.UIElements
         // the bubble-up ones, or both (null) at the target.
         internal void HandleEvent(EventBase e, bool? trickleDown)
         {
-            if (e.isPropagationStopped) return;
-            e.currentTarget = (VisualElement)this;
             foreach (var c in _callbacks.ToList())
                 if (c.type == e.GetType() && (trickleDown == null || c.trickleDown == trickleDown)) c.invoke(e);
         }
@@ -115,7 +108,6 @@ namespace UnityEngine.UIElements
         public virtual VisualElement contentContainer => this;
         public IVisualElementScheduler schedule => _scheduler ??= new Scheduler(this);
         public override FocusController focusController => panel?.focusController;
-        public bool enabledSelf => _enabledSelf;
         public bool enabledInHierarchy => _enabledSelf && (parent == null || parent.enabledInHierarchy);
 
         public void EnableInClassList(string className, bool enable)
@@ -134,7 +126,6 @@ namespace UnityEngine.UIElements
         public void SendEvent(EventBase e)
         {
             if (panel == null || e is ClickEvent && (pickingMode == PickingMode.Ignore || !enabledInHierarchy)) return;
-            e.target = this;
             var path = new List<VisualElement>();
             for (var p = parent; p != null && e.propagates; p = p.parent) path.Add(p);
             for (int i = path.Count - 1; i >= 0; i--) path[i].HandleEvent(e, true);
