@@ -35,7 +35,7 @@ public class TrackedMetric : ScriptableObject, ISelfReferencingResourceAsset
 
     public void OnMetricProgressChange(PlayerMetric metric, int progress)
     {
-        SteamService.Instance?.SetStatProgress(SteamID, progress);
+        SteamService.Instance.SetStatProgress(SteamID, progress);
     }
 
     public void Clean() => Metric.Progress = 0;

@@ -123,6 +123,7 @@ public class DataTests : EngineTest
     [Fact]
     public void TrackedMetricActivatesDeactivatesAndCleans()
     {
+        new GameObject("Steam").AddComponent<SteamService>();
         var metric = ScriptableObject.CreateInstance<TrackedMetric>();
         metric.Metric = new PlayerMetric();
 
