@@ -486,8 +486,6 @@ public class ClonetubeUIController : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnDestroy()
     {
-        // The null-conditional checks keep teardown from throwing when the channels were never
-        // created.
         ClonetubeUIEvents.Instance?.OnLocalOccupantChanged?.Unregister(OnOccupantChanged);
         ClonetubeUIEvents.Instance?.OnLocalPlayerHealthMeterUpdated?.Unregister(OnHealthMeterUpdated);
         ClonetubeUIEvents.Instance?.OnEfficiencyUpdated?.Unregister(OnEfficiencyUpdated);

@@ -84,6 +84,17 @@ public class CloudTests : EngineTest
         Assert.Equal(1, raised);
     }
 
+    [Fact]
+    public void AComponentRecreatedAfterAReloadSignsInWithSteam()
+    {
+        var first = StartedAuth();
+        RunUntil(first.StartTryWithSteamLogIn("ticket"));
+        UnityEngine.Object.Destroy(first.gameObject);
+        var login = StartedAuth().StartTryWithSteamLogIn("ticket");
+        RunUntil(login);
+        Assert.True(login.IsCompletedSuccessfully);
+    }
+
     [Theory]
     [InlineData(RequestErrorCode.ServiceUnavailable, 5)]
     [InlineData(RequestErrorCode.ExchangeFailed, 0)]
@@ -165,6 +176,18 @@ public class CloudTests : EngineTest
         Assert.Equal(JsonConvert.SerializeObject(Comparable(written)), JsonConvert.SerializeObject(Comparable(readBack)));
         Assert.Equal(5, readBack.Perks.PerkLoadouts.Count);
         Assert.Empty(readBack.Perks.PerkLoadouts[4].PerkLevels);
+    }
+
+    [Fact]
+    public void AchievementProgressAndTheSessionKeepTheirCloudContentThroughAWriteBack()
+    {
+        var id = NewGuid();
+        CloudCodeService.SetValue("progress", $"{{\"{id}\":{{\"count\":3}}}}");
+        CloudCodeService.SetValue("session", "{\"count\":3}");
+        CloudProfileWriter.WriteProfile(new PlayerProfile(RunUntil(CloudProfileReader.GetProfile())));
+        var readBack = new PlayerProfile(RunUntil(CloudProfileReader.GetProfile()));
+        Assert.Equal("{\"count\":3}", JsonConvert.SerializeObject(readBack.Achievements.Data[id]));
+        Assert.Equal("{\"count\":3}", JsonConvert.SerializeObject(readBack.PreservedSession));
     }
 
     [Fact]

@@ -28,6 +28,9 @@ public class HudTests : EngineTest
         var hud = new GameObject("HUD");
         hud.AddComponent<UIDocument>().visualTreeAsset = Resources.Load<VisualTreeAsset>("ClonetubeUI");
         var controller = hud.AddComponent<ClonetubeUIController>();
+        var items = ScriptableObject.CreateInstance<RigidItemTable>().Items;
+        for (int id = 4; id < 8; id++) items.Add(new RigidItemData { Id = id, Tier = id == 5 ? 2 : 1 });
+        ItemPurchaseData.UnlockCosts = new[] { (0, 0), (1, 25), (900, 50) };
         RunFrames(2);
         return controller;
     }
@@ -70,16 +73,18 @@ public class HudTests : EngineTest
     public void UnlockMarkerShowsWhileEfficiencyIsBelowTheTierCost()
     {
         var hud = Hud();
-        ScriptableObject.CreateInstance<RigidItemTable>().Items.Add(new RigidItemData { Id = 5, Tier = 2 });
-        ItemPurchaseData.UnlockCosts = new[] { (0, 0), (1, 25), (900, 50) };
+        _pod.Biomass = 5;
+        _pod.EfficiencyPercent = 30;
         _pod.Enter(_player);
-        hud.OnBiomassValueUpdated(5);
         Assert.Equal(50, hud._unlockPercent);
         Assert.True(hud._unlockAnchor.visible);
         Events.OnEfficiencyUpdated.Invoke(60);
         Assert.False(hud._unlockAnchor.visible);
         Events.OnEfficiencyUpdated.Invoke(40);
         Assert.True(hud._unlockAnchor.visible);
+        _pod.AddBiomass(1); // item 6 costs 25; the pod's efficiency is 30
+        Assert.Equal(25, hud._unlockPercent);
+        Assert.False(hud._unlockAnchor.visible);
         hud.OnBiomassValueUpdated(0);
         Events.OnEfficiencyUpdated.Invoke(0);
         Assert.Equal(-1, hud._unlockPercent);
@@ -118,6 +123,15 @@ public class HudTests : EngineTest
         RunFrames(1);
         Assert.Equal("7", hud._biomass.text);
         Assert.Equal("700.0%", hud._efficiency.text);
+    }
+
+    [Fact]
+    public void AThrowingWheelStartIsLoggedAndTheFrameGoesOn()
+    {
+        new GameObject("Wheel").AddComponent<EmoteWheel>();
+        var hud = Hud();
+        Assert.Contains(Logs, l => l.StartsWith("NullReferenceException"));
+        Assert.Equal("0", hud._biomass.text);
     }
 
     [Fact]

@@ -122,7 +122,11 @@ namespace UnityEngine
             while (_stack.Count > 0)
             {
                 var routine = _stack.Peek();
-                if (!routine.MoveNext()) { _stack.Pop(); continue; }
+                bool more;
+                // As Unity does, a throwing coroutine is logged and stopped; the frame goes on.
+                try { more = routine.MoveNext(); }
+                catch (Exception e) { Debug.LogException(e); Stop(); return; }
+                if (!more) { _stack.Pop(); continue; }
                 var current = routine.Current;
                 if (current is IEnumerator nested) { _stack.Push(nested); continue; }
                 if (current is Coroutine co && co.done) continue;

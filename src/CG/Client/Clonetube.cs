@@ -42,9 +42,8 @@ namespace CG.Client
             var events = ClonetubeUIEvents.Instance;
             events.OnLocalOccupantChanged.Invoke(true);
             events.OnLocalPlayerHealthMeterUpdated.Invoke(ModifiableHealthMeter.ValueNormalized);
-            events.OnEfficiencyUpdated.Invoke(GetEfficiencyPercent());
             events.OnModifiersUpdated.Invoke(ModifiableHealthMeter.OrderedModifiers);
-            ClonetubeUIController._activeController?.OnBiomassUpdated(Biomass);
+            AddBiomass(0);
         }
 
         public void Leave(LocalPlayer player)
@@ -56,7 +55,11 @@ namespace CG.Client
         public void AddBiomass(int amount)
         {
             Biomass += amount;
+            // The HUD shows the biomass, looks up its unlock cost, and rechecks the marker against
+            // the efficiency.
             ClonetubeUIController._activeController?.OnBiomassUpdated(Biomass);
+            ClonetubeUIController._activeController?.OnBiomassValueUpdated(Biomass);
+            ClonetubeUIEvents.Instance.OnEfficiencyUpdated.Invoke(GetEfficiencyPercent());
         }
     }
 }

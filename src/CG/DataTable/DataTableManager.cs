@@ -29,8 +29,7 @@ namespace CG.DataTable
     public static class ItemPurchaseData
     {
         /// <summary>
-        /// For each item tier: the unlock it gives and its cost in efficiency percent, loaded with the
-        /// game data.
+        /// For each item tier: the unlock it gives and its cost in efficiency percent, set by the host.
         /// </summary>
         public static (int UnlockId, int Cost)[] UnlockCosts = Array.Empty<(int, int)>();
     }

@@ -32,6 +32,7 @@ namespace CG.GameLoopStateMachine
             CurrentState = newState;
             newState?.OnEnter(previous);
             StateChanged?.Invoke(previous, newState);
+            Drive();
         }
 
         /// <summary>
@@ -40,6 +41,11 @@ namespace CG.GameLoopStateMachine
         public static void InvokeOneShotCall(Action call)
         {
             _oneShotCalls.Enqueue(call);
+            Drive();
+        }
+
+        static void Drive()
+        {
             if (_driver == null)
                 _driver = new GameObject("GameLoopStateMachine").AddComponent<Driver>();
         }

@@ -52,7 +52,7 @@ namespace SYSALIN.Cloud
         public static class GUIDUnionLoader
         {
             /// <summary>
-            /// The item categories of each cloud collection, set when the item tables load.
+            /// The item categories of each cloud collection, registered by the host or the game's item data.
             /// </summary>
             public static readonly Dictionary<string, List<CategoryContainer>> Categories = new Dictionary<string, List<CategoryContainer>>();
 

@@ -189,6 +189,8 @@ namespace SYSALIN.Profile
 
     public class PlayerAchievementProgress
     {
+        // The cloud's content, kept as it is so that it is written back.
+        [JsonExtensionData] public Dictionary<string, object> Content;
     }
 
     public interface IPlayerTrackedMetrics
@@ -226,6 +228,8 @@ namespace SYSALIN.Profile
 
     public class PreservedGameSession
     {
+        // The cloud's content, kept as it is so that it is written back.
+        [JsonExtensionData] public Dictionary<string, object> Content;
     }
 
     public interface IPlayerProfileData

@@ -10,7 +10,7 @@ namespace CG.Type.Sound
     {
         public event Action<string, bool> OnSpeechStateChanged;
 
-        // Called by the voice chat when a player starts or stops speaking.
+        // Called by the voice host when a player starts or stops speaking.
         public void SpeechStateChanged(string cloudID, bool speaking) => OnSpeechStateChanged?.Invoke(cloudID, speaking);
     }
 }

@@ -47,5 +47,15 @@ namespace SYSALIN.Cloud.Authenticate
             auth.SignedOut += SignedOut;
             _authEventsHooked = true;
         }
+
+        // The service outlives a scene; a destroyed component must not answer its events.
+        void OnDestroy()
+        {
+            var auth = AuthenticationService.Instance;
+            auth.SignedIn -= SignedIn;
+            auth.SignInFailed -= SignInFail;
+            auth.Expired -= SessionExpired;
+            auth.SignedOut -= SignedOut;
+        }
     }
 }
