@@ -71,7 +71,7 @@ public class EmoteWheel : MonoBehaviour, IWheelMenu
     public void Close(out object selection)
     {
         // The chosen slot's emote is reported, or null when no slot was chosen since the last Close.
-        selection = selectedIndex < 0 ? null : GetSelectedEmotes().ElementAtOrDefault(selectedIndex);
+        selection = GetSelectedEmotes().ElementAtOrDefault(selectedIndex);
         selectedIndex = -1;
 
         // Close can run before Start has created the menu, so a missing menu is skipped.

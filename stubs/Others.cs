@@ -23,14 +23,12 @@ namespace RSG
     public interface IPromise
     {
         PromiseState CurState { get; }
-        IPromise Then(Action onResolved);
         IPromise Catch(Action<Exception> onRejected);
     }
 
     // A promise without a value: settled once, by Resolve or Reject; handlers added later still run.
     public class Promise : IPromise
     {
-        Action _resolved;
         Action<Exception> _rejected;
         Exception _error;
 
@@ -45,13 +43,7 @@ namespace RSG
                 throw new InvalidOperationException("The promise is already " + CurState + ".");
             CurState = state;
             _error = error;
-            if (error == null) _resolved?.Invoke(); else _rejected?.Invoke(error);
-        }
-
-        public IPromise Then(Action onResolved)
-        {
-            if (CurState == PromiseState.Resolved) onResolved(); else _resolved += onResolved;
-            return this;
+            if (error != null) _rejected?.Invoke(error);
         }
 
         public IPromise Catch(Action<Exception> onRejected)

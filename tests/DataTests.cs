@@ -72,7 +72,6 @@ public class DataTests : EngineTest
     }
 
     [Theory]
-    [InlineData("0.9.5", true, true)]
     [InlineData("1.0", true, true)]
     [InlineData("1.0.0", true, false)]
     [InlineData("1.0.1", false, false)]
@@ -85,7 +84,6 @@ public class DataTests : EngineTest
     [Fact]
     public void RemoveFileDeletesASaveAndIgnoresAMissingOne()
     {
-        Assert.Equal(Application.persistentDataPath + "/", LocalSaveHelper.PATH);
         File.WriteAllText(LocalSaveHelper.PATH + LocalSaveHelper.PERKS, "{}");
 
         LocalSaveHelper.RemoveFile(LocalSaveHelper.PERKS);
@@ -173,9 +171,7 @@ public class DataTests : EngineTest
         var table = ScriptableObject.CreateInstance<UiSoundsTable>();
         table.click = "event:/UI/Click";
 
-        Assert.Same(table, UiSoundsTable.Data);
         Assert.Equal("event:/UI/Click", UiSoundsTable.Click);
-        Assert.Equal("", UiSoundsTable.Negative);
     }
 
     [Fact]

@@ -18,7 +18,7 @@ namespace CG
         /// </summary>
         public static event Action OnSceneChangedEvent;
 
-        internal static void SceneChanged() => OnSceneChangedEvent?.Invoke();
+        public static void SceneChanged() => OnSceneChangedEvent?.Invoke();
 
         /// <summary>
         /// An offline room is a test room: the game starts there without the other players.

@@ -58,13 +58,13 @@ namespace PlayFab
             {
                 Leaderboard = (PlayFabTitle.Statistics.TryGetValue(request.StatisticName, out var values) ? values : new Dictionary<string, int>())
                     .OrderByDescending(v => v.Value).Take(request.MaxResultsCount ?? 10)
-                    .Select((v, i) => new PlayerLeaderboardEntry { PlayFabId = v.Key, StatValue = v.Value, Position = i }).ToList()
+                    .Select(v => new PlayerLeaderboardEntry { PlayFabId = v.Key, StatValue = v.Value }).ToList()
             }));
 
         public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
             Answer(errorCallback, () => resultCallback(new GetTitleDataResult
             {
-                Data = PlayFabTitle.TitleData.Where(d => request.Keys == null || request.Keys.Contains(d.Key)).ToDictionary(d => d.Key, d => d.Value)
+                Data = PlayFabTitle.TitleData.ToDictionary(d => d.Key, d => d.Value)
             }));
 
         // Finds the account of the custom ID, or creates it when asked to; the client is then logged in.
@@ -86,7 +86,7 @@ namespace PlayFab
             Answer(errorCallback, () => resultCallback(new GetPlayFabIDsFromSteamIDsResult
             {
                 Data = request.SteamStringIDs.Where(PlayFabTitle.SteamAccounts.ContainsKey)
-                    .Select(s => new SteamPlayFabIdPair { SteamStringId = s, PlayFabId = PlayFabTitle.SteamAccounts[s] }).ToList()
+                    .Select(s => new SteamPlayFabIdPair { PlayFabId = PlayFabTitle.SteamAccounts[s] }).ToList()
             }));
 
         static void Answer(Action<PlayFabError> errorCallback, Action reply)
@@ -113,7 +113,6 @@ namespace PlayFab.ClientModels
     {
         public string PlayFabId;
         public int StatValue;
-        public int Position;
     }
 
     public class GetLeaderboardResult
@@ -139,7 +138,6 @@ namespace PlayFab.ClientModels
 
     public class SteamPlayFabIdPair
     {
-        public string SteamStringId;
         public string PlayFabId;
     }
 
@@ -150,7 +148,6 @@ namespace PlayFab.ClientModels
 
     public class GetTitleDataRequest
     {
-        public List<string> Keys;
     }
 
     public class GetTitleDataResult

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
@@ -29,7 +29,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) => _random = new System.Random(seed);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)_random.NextDouble() * (maxInclusive - minInclusive);
-        public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : _random.Next(minInclusive, maxExclusive);
     }
 
     public static class Mathf
@@ -37,7 +36,7 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, LinuxPlayer, Android, IPhonePlayer, PS5, XboxOne, Switch }
+    public enum RuntimePlatform { LinuxPlayer, Android }
 
     public static class Application
     {
@@ -63,12 +62,11 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width;
-        public int height;
     }
 
     public static class Screen
     {
-        public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080 };
+        public static Resolution currentResolution { get; set; } = new Resolution { width = 1920 };
     }
 
     public struct Vector2

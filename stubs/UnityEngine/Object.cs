@@ -109,8 +109,7 @@ namespace UnityEngine
 
         public Transform transform { get; }
         public bool activeSelf => _active;
-        public bool activeInHierarchy => _active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public GameObject gameObject => this;
+        public bool activeInHierarchy => _active && !destroyed;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -133,43 +132,18 @@ namespace UnityEngine
         public T[] GetComponents<T>() => _components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) != null;
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            if (!includeInactive && !activeInHierarchy) return default;
-            var own = GetComponent<T>();
-            if (own != null) return own;
-            foreach (var child in transform.children)
-            {
-                var found = child.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (found != null) return found;
-            }
-            return default;
-        }
-
         public void SetActive(bool value)
         {
             if (_active == value) return;
-            bool wasActive = activeInHierarchy;
             _active = value;
-            if (wasActive != activeInHierarchy) PropagateActive(activeInHierarchy);
-        }
-
-        void PropagateActive(bool active)
-        {
             foreach (var b in _components.OfType<Behaviour>().ToList())
-                if (active) b.Activate(); else b.Deactivate();
-            foreach (var child in transform.children.ToList())
-                if (child.gameObject._active) child.gameObject.PropagateActive(active);
+                if (value) b.Activate(); else b.Deactivate();
         }
 
         internal void DestroyAll()
         {
-            foreach (var child in transform.children.ToList()) Destroy(child.gameObject);
             foreach (var c in _components.ToList()) Destroy(c);
-            transform.SetParent(null);
         }
-
-        public override string ToString() => $"{name} (UnityEngine.GameObject)";
     }
 
     public class Component : Object
@@ -180,22 +154,14 @@ namespace UnityEngine
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponent<T>();
 
         internal virtual void SendDestroy() { }
     }
 
     public class Transform : Component
     {
-        internal readonly List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
-
-        public void SetParent(Transform newParent)
-        {
-            parent?.children.Remove(this);
-            parent = newParent;
-            newParent?.children.Add(this);
-        }
     }
 
     public class Behaviour : Component

@@ -24,7 +24,6 @@ namespace UnityEngine
         public static void RunFrame()
         {
             Time.frameCount++;
-            Time.time += Time.deltaTime;
             SceneManagement.SceneManager.CompletePendingLoad();
             foreach (var b in Behaviours.ToList())
             {
@@ -60,7 +59,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime = 1f / 60f;
-        public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 
@@ -81,13 +79,6 @@ namespace UnityEngine
         readonly Func<bool> _predicate;
         public WaitUntil(Func<bool> predicate) => _predicate = predicate;
         public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) => _predicate = predicate;
-        public override bool keepWaiting => _predicate();
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement. Not Unity's code: a load completes on the next frame
-// and raises activeSceneChanged and sceneLoaded; the host sets the build scenes.
+// and raises activeSceneChanged; the host sets the build scenes.
 using System;
 using System.IO;
 using UnityEngine.Events;
@@ -11,7 +11,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -24,7 +24,6 @@ namespace UnityEngine.SceneManagement
         static Scene _active = new Scene { name = "", buildIndex = -1 };
         static string _pending;
 
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         // The scenes in the build, set by the host (paths or names).
@@ -40,7 +39,6 @@ namespace UnityEngine.SceneManagement
             _active = new Scene { name = Path.GetFileNameWithoutExtension(_pending), buildIndex = SceneUtility.GetBuildIndexByScenePath(_pending) };
             _pending = null;
             activeSceneChanged?.Invoke(previous, _active);
-            sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }
     }
 

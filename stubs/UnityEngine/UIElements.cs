@@ -82,18 +82,12 @@ namespace UnityEngine.UIElements
         public Length(float value, LengthUnit unit = LengthUnit.Pixel) { this.value = value; this.unit = unit; }
     }
 
-    public struct StyleLength : IEquatable<StyleLength>
+    public struct StyleLength
     {
         public Length value;
         public StyleLength(Length value) => this.value = value;
         public StyleLength(float value) => this.value = new Length(value);
         public static implicit operator StyleLength(float value) => new StyleLength(value);
-        public static implicit operator StyleLength(Length value) => new StyleLength(value);
-        public bool Equals(StyleLength other) => value.value == other.value.value && value.unit == other.value.unit;
-        public override bool Equals(object obj) => obj is StyleLength other && Equals(other);
-        public override int GetHashCode() => value.value.GetHashCode();
-        public static bool operator ==(StyleLength a, StyleLength b) => a.Equals(b);
-        public static bool operator !=(StyleLength a, StyleLength b) => !a.Equals(b);
     }
 
     public struct StyleEnum<T> : IEquatable<StyleEnum<T>> where T : struct, Enum
@@ -111,14 +105,12 @@ namespace UnityEngine.UIElements
     public struct Background
     {
         public Sprite sprite;
-        public static Background FromSprite(Sprite sprite) => new Background { sprite = sprite };
     }
 
     public struct StyleBackground
     {
         public Background value;
-        public StyleBackground(Sprite sprite) => value = Background.FromSprite(sprite);
-        public StyleBackground(Background background) => value = background;
+        public StyleBackground(Sprite sprite) => value = new Background { sprite = sprite };
     }
 
     public interface IStyle

@@ -83,9 +83,8 @@ namespace UnityEngine.UIElements
             set
             {
                 if (EqualityComparer<TValueType>.Default.Equals(_value, value)) return;
-                var previous = _value;
                 SetValueWithoutNotify(value);
-                SendEvent(ChangeEvent<TValueType>.GetPooled(previous, value));
+                SendEvent(ChangeEvent<TValueType>.GetPooled(value));
             }
         }
 
@@ -126,7 +125,6 @@ namespace UnityEngine.UIElements
             _root?.SetPanel(null);
             _root = new TemplateContainer { name = name };
             if (_visualTreeAsset) _visualTreeAsset.CloneTree(_root);
-            _panel.visualTree = _root;
             _root.SetPanel(_panel);
             return _root;
         }

@@ -30,9 +30,8 @@ namespace UnityEngine.UIElements
 
     public class ChangeEvent<T> : EventBase<ChangeEvent<T>>
     {
-        public T previousValue { get; private set; }
         public T newValue { get; private set; }
-        public static ChangeEvent<T> GetPooled(T previousValue, T newValue) => new ChangeEvent<T> { previousValue = previousValue, newValue = newValue };
+        public static ChangeEvent<T> GetPooled(T newValue) => new ChangeEvent<T> { newValue = newValue };
     }
 
     public abstract class CallbackEventHandler
@@ -87,14 +86,12 @@ namespace UnityEngine.UIElements
 
     public interface IPanel
     {
-        VisualElement visualTree { get; }
         FocusController focusController { get; }
     }
 
     class Panel : IPanel
     {
         internal UIDocument document;
-        public VisualElement visualTree { get; internal set; }
         public FocusController focusController { get; } = new FocusController();
     }
 

@@ -24,8 +24,8 @@ namespace CG.GameLoopStateMachine
         }
     }
 
-    public class StateGlobalGame : ClientState { public static readonly StateGlobalGame Instance = new StateGlobalGame(); }
-    public class StateTraining : ClientState { public static readonly StateTraining Instance = new StateTraining(); }
+    public class StateGlobalGame : ClientState { }
+    public class StateTraining : ClientState { }
     public class StatePreGame : ClientState { public static readonly StatePreGame Instance = new StatePreGame(); }
     public class StateHomeRoom : ClientState { public static readonly StateHomeRoom Instance = new StateHomeRoom(); }
     public class StateInGame : ClientState { public static readonly StateInGame Instance = new StateInGame(); }

@@ -35,7 +35,7 @@ namespace UI.Core
                 observer();
         }
 
-        internal void Observe(Action observer) => _observers.Add(observer);
+        public void Observe(Action observer) => _observers.Add(observer);
     }
 
     /// <summary>
@@ -50,10 +50,10 @@ namespace UI.Core
 
     public class ValueBinding<T>
     {
-        internal readonly Func<T> Read;
-        internal readonly Action<Action> Observe;
+        public readonly Func<T> Read;
+        public readonly Action<Action> Observe;
 
-        internal ValueBinding(Func<T> read, Action<Action> observe)
+        public ValueBinding(Func<T> read, Action<Action> observe)
         {
             Read = read;
             Observe = observe;
@@ -67,7 +67,7 @@ namespace UI.Core
         readonly ValueBinding<T1> _first;
         readonly ValueBinding<T2> _second;
 
-        internal PairBinding(ValueBinding<T1> first, ValueBinding<T2> second)
+        public PairBinding(ValueBinding<T1> first, ValueBinding<T2> second)
         {
             _first = first;
             _second = second;
@@ -79,10 +79,10 @@ namespace UI.Core
 
     public class FormattedBinding
     {
-        internal readonly Func<string> Text;
-        internal readonly Action<Action> Observe;
+        public readonly Func<string> Text;
+        public readonly Action<Action> Observe;
 
-        internal FormattedBinding(Func<string> text, Action<Action> observe)
+        public FormattedBinding(Func<string> text, Action<Action> observe)
         {
             Text = text;
             Observe = observe;

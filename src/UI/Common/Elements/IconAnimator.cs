@@ -11,7 +11,6 @@ namespace UI.Common.Elements
     {
         public string _k_id;
         public IconAnimator _converted;
-        public bool Disposed;
 
         public void Convert(IconAnimator next)
         {
@@ -23,7 +22,6 @@ namespace UI.Common.Elements
         {
             _converted?.DisposeAll();
             _converted = null;
-            Disposed = true;
         }
     }
 

@@ -9,11 +9,8 @@ namespace UI.Common.Elements
     {
         public const string SELECTED = "selected";
 
-        public int SelectedIndex { get; private set; } = -1;
-
         public void SelectIndex(int index)
         {
-            SelectedIndex = index;
             int i = 0;
             foreach (var entry in Children())
                 entry.EnableInClassList(SELECTED, i++ == index);
