@@ -1,24 +1,30 @@
 // The Steam and player-input part of the scene: the Steam client and service with the invite
-// dialog, and a player whose input comes from a PlayerInput with its action asset.
+// dialog and its view, the input device observer, and a player whose input comes from a
+// PlayerInput with its action asset.
 using CG;
 using CG.Network;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UIElements;
 
 static partial class Program
 {
     static void BuildSteam()
     {
         SteamHost.Friends.Add(new CSteamID(76561197960265730));
+        SteamHost.PersonaNames[new CSteamID(76561197960265730)] = "Friend";
         InputSystem.AddDevice("Keyboard", "space");
         InputSystem.AddDevice("Mouse", "position");
 
         new GameObject("Steam Manager").AddComponent<SteamManager>();
         var steam = new GameObject("Steam Service").AddComponent<SteamService>();
         steam.steamInvitePrefab = new GameObject("Steam Invite Dialog");
-        steam.steamInvitePrefab.AddComponent<SteamInviteDialog>();
         steam.steamInvitePrefab.SetActive(false);
+        var dialog = steam.steamInvitePrefab.AddComponent<SteamInviteDialog>();
+        dialog.UIDoc = steam.steamInvitePrefab.AddComponent<UIDocument>();
+        dialog.UIDoc.visualTreeAsset = Resources.Load<VisualTreeAsset>("SteamInviteDialog");
+        new GameObject("Input Device Observer").AddComponent<InputDeviceObserver>();
         new GameObject("App Manager").AddComponent<AppManager>();
         new GameObject("Scene Manager").AddComponent<ToolClasses.SceneManager>();
         new GameObject("Game Settings").AddComponent<GameSettingsManager>();

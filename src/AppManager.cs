@@ -1,6 +1,7 @@
 using Steamworks;
 using ToolClasses;
 using UnityEngine;
+using UnityEngine.UIElements;
 
 /// <summary>
 /// Opens the game's dialogs.
@@ -21,11 +22,21 @@ public class SteamInviteDialogConfiguration
 }
 
 /// <summary>
-/// A friend's invite to a Steam lobby; accepting it joins that lobby.
+/// A friend's invite to a Steam lobby; accepting it joins that lobby. Its view (UIDoc) names the
+/// friend and has the accept button.
 /// </summary>
 public class SteamInviteDialog : MonoBehaviour
 {
     public SteamInviteDialogConfiguration Configuration;
+    public UIDocument UIDoc;
+
+    public void OnEnable()
+    {
+        UIDoc.rootVisualElement.Q<Label>("invite-from").text = SteamFriends.GetFriendPersonaName(Configuration.SteamId);
+        UIDoc.rootVisualElement.Q<Button>("invite-accept").clicked += Accept;
+    }
+
+    public void OnDisable() => UIDoc.rootVisualElement.Q<Button>("invite-accept").clicked -= Accept;
 
     public void Accept()
     {

@@ -69,6 +69,8 @@ public class PlayerInputSystem : Opsive.Shared.Input.PlayerInput
         _listeners = null;
     }
 
+    public void OnDisable() => OnDestroy();
+
     public void UpdateInputActions()
     {
         if (m_PlayerInput)
@@ -140,10 +142,10 @@ public class PlayerInputSystem : Opsive.Shared.Input.PlayerInput
     public override void OnApplicationFocus(bool hasFocus) { }
 
     /// <summary>
-    /// Always uses the map found from the local player's _keybinds id. Throws when that map or the
+    /// Uses the map found from this object's _activeInputMapID. Throws when that map or the
     /// action name is not found.
     /// </summary>
-    public InputAction GetActionByName(string name) => m_InputActionByName[m_PlayerInput.actions.FindActionMap(PlayerMatchData.Local._keybinds.ToString())][name];
+    public InputAction GetActionByName(string name) => m_InputActionByName[m_PlayerInput.actions.FindActionMap(_activeInputMapID.ToString())][name];
 
     // Reset to default values.
     public void Reset()

@@ -25,19 +25,21 @@ public class InputTests : EngineTest
     }
 
     [Fact]
-    public void IconsComeFromTheDeviceOrPlatformFollowingOverrides()
+    public void IconsComeFromTheLastUsedDeviceOrPlatformFollowingOverrides()
     {
         Sprite deck = new Sprite(), linux = new Sprite();
         var icons = ScriptableObject.CreateInstance<InputDeviceIconCollections>();
         icons.collections = new[] { Collection("<Keyboard>/k", deck, "SteamOS", RuntimePlatform.Android), Collection("<Keyboard>/space", linux, "", RuntimePlatform.LinuxPlayer) };
         var element = new VisualElement();
-        InputDeviceObserver.currentInputDeviceSource = InputDeviceSource.Keyboard;
+        new GameObject().AddComponent<InputDeviceObserver>();
+        InputSystem.AddDevice("SteamOS", "buttonSouth");
+        InputSystem.AddDevice("Keyboard", "space");
 
-        InputDeviceObserver.m_CurrentDeviceID = "SteamOS";
+        InputSystem.Set("/SteamOS/buttonSouth", 1f);
         Assert.True(icons.TrySetIcon(new InputBinding { path = "<Keyboard>/space", overridePath = "<Keyboard>/k" }, element));
         Assert.Equal(deck, element.style.backgroundImage.value.sprite);
 
-        InputDeviceObserver.m_CurrentDeviceID = "Keyboard";
+        InputSystem.Set("/Keyboard/space", 0f);
         Assert.True(icons.TrySetIcon("<Keyboard>/space", element));
         Assert.Equal(linux, element.style.backgroundImage.value.sprite);
         Assert.False(icons.TrySetIcon("<Keyboard>/x", element));
@@ -97,8 +99,15 @@ public class InputTests : EngineTest
         InputSystem.Set("/Keyboard/j", 1f);
         Assert.True(input.GetButtonInternal("Jump"));
 
-        Object.Destroy(player);
+        input.IsOwner = false;
         PlayerMatchData.Local.SetKeybinds(standard.id);
-        Assert.Equal(southpaw.id, input._activeInputMapID);
+        Assert.True(input.GetButtonInternal("Jump"));
+
+        input.IsOwner = true;
+        input.enabled = false;
+        input.enabled = true;
+        Object.Destroy(player);
+        PlayerMatchData.Local.SetKeybinds(southpaw.id);
+        Assert.Equal(standard.id, input._activeInputMapID);
     }
 }

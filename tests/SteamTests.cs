@@ -4,6 +4,7 @@ using RSG;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UIElements;
 using Xunit;
 
 public class SteamTests : EngineTest
@@ -56,8 +57,12 @@ public class SteamTests : EngineTest
     {
         SceneManager.BuildScenes = new[] { "Game", SceneNames.MainMenu };
         SceneManager.LoadScene("Game");
-        var dialog = new GameObject("Dialog").AddComponent<SteamInviteDialog>();
-        dialog.gameObject.SetActive(false);
+        var dialogObject = new GameObject("Dialog");
+        dialogObject.SetActive(false);
+        var dialog = dialogObject.AddComponent<SteamInviteDialog>();
+        dialog.UIDoc = dialogObject.AddComponent<UIDocument>();
+        dialog.UIDoc.visualTreeAsset = Resources.Load<VisualTreeAsset>("SteamInviteDialog");
+        SteamHost.PersonaNames[Friend] = "Alice";
         _steam.steamInvitePrefab = dialog.gameObject;
         new GameObject().AddComponent<AppManager>();
         new GameObject().AddComponent<ToolClasses.SceneManager>();
@@ -66,10 +71,10 @@ public class SteamTests : EngineTest
 
         RunFrames(3);
         Assert.Equal(SceneNames.MainMenu, SceneManager.GetActiveScene().name);
-        Assert.Equal(lobby, dialog.Configuration.LobbyId);
+        Assert.Equal("Alice", dialog.UIDoc.rootVisualElement.Q<Label>("invite-from").text);
         Assert.True(_steam.JoiningGame);
 
-        dialog.Accept();
+        dialog.UIDoc.rootVisualElement.Q("invite-accept").SendEvent(new ClickEvent());
         RunFrames(1);
         Assert.Equal(lobby, _steam.CurrentLobbyId);
         Assert.Equal(0ul, _steam.joinGameId);
@@ -105,16 +110,17 @@ public class SteamTests : EngineTest
     }
 
     [Fact]
-    public void OverlayTextReachesTheHandler()
+    public void OverlayTextReachesTheHandlerWhichMayPumpSteam()
     {
         string text = null;
-        _steam.SetVirtualKeyboardEnabled("Bob", t => text = t);
+        _steam.SetVirtualKeyboardEnabled("Bob", t => { text = t; CG.GameLoopStateMachine.GameLoopStateMachine.ChangeState(null); });
         SteamHost.SubmitText("Alice");
         SteamHost.OverlayActivated(true);
         RunFrames(1);
 
         Assert.Equal("Alice", text);
         Assert.Contains("Game Overlay Activated True", Logs);
+        Assert.DoesNotContain(Logs, l => l.Contains("Exception"));
     }
 
     [Fact]

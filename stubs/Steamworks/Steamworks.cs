@@ -76,8 +76,8 @@ namespace Steamworks
 
         public static void RunCallbacks()
         {
-            for (int count = initialized ? SteamHost.pending.Count : 0; count > 0; count--)
-                SteamHost.pending.Dequeue()();
+            for (int count = initialized ? SteamHost.pending.Count : 0; count > 0 && SteamHost.pending.TryDequeue(out var callback); count--)
+                callback();
         }
 
         internal static void Check()
@@ -185,6 +185,12 @@ namespace Steamworks
             return SteamHost.Friends.ElementAtOrDefault(iFriend);
         }
 
+        public static string GetFriendPersonaName(CSteamID steamIDFriend)
+        {
+            SteamAPI.Check();
+            return SteamHost.PersonaNames.GetValueOrDefault(steamIDFriend, "[unknown]");
+        }
+
         // An empty value removes the key.
         public static bool SetRichPresence(string pchKey, string pchValue)
         {
@@ -282,6 +288,7 @@ namespace Steamworks
         public static bool Running, OnSteamDeck, StoreStatsSucceeds;
         public static EResult CreateLobbyResult;
         public static List<CSteamID> Friends;
+        public static Dictionary<CSteamID, string> PersonaNames;
         public static HashSet<uint> InstalledDlc;
         public static Dictionary<string, int> Stats;
         public static Dictionary<string, bool> Achievements;
@@ -301,6 +308,7 @@ namespace Steamworks
             OnSteamDeck = false;
             CreateLobbyResult = EResult.k_EResultOK;
             Friends = new List<CSteamID>();
+            PersonaNames = new Dictionary<CSteamID, string>();
             InstalledDlc = new HashSet<uint>();
             Stats = new Dictionary<string, int>();
             Achievements = new Dictionary<string, bool>();

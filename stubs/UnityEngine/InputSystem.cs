@@ -1,12 +1,17 @@
 // Stand-in for Unity's Input System package (UnityEngine.InputSystem). Not Unity's code: devices
 // and their controls, action assets with maps, actions and bindings, PlayerInput, and binding
 // overrides read from JSON, written from the game's calls. The host adds devices and sets control
-// values; an action reads the controls that its bindings' effective paths name, and a press or a
-// release counts in the next frame.
+// values (raising onEvent with the device); an action reads the controls that its bindings'
+// effective paths name, and a press or a release counts in the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+
+namespace UnityEngine.InputSystem.LowLevel
+{
+    public struct InputEventPtr { }
+}
 
 namespace UnityEngine.InputSystem
 {
@@ -37,6 +42,8 @@ namespace UnityEngine.InputSystem
 
         public static IReadOnlyList<InputDevice> devices => _devices;
 
+        public static event Action<LowLevel.InputEventPtr, InputDevice> onEvent;
+
         public static InputDevice GetDeviceById(int deviceId) => _devices.FirstOrDefault(d => d.deviceId == deviceId);
 
         // For the host: a device whose layout is its name, with one control per name.
@@ -59,6 +66,7 @@ namespace UnityEngine.InputSystem
                 if (wasPressed) control.releasedFrame = Time.frameCount + 1;
                 else control.pressedFrame = Time.frameCount + 1;
             }
+            onEvent?.Invoke(default, control.device);
         }
     }
 
