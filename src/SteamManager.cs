@@ -1,4 +1,3 @@
-using System;
 using Steamworks;
 using ToolClasses;
 using UnityEngine;
@@ -6,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// Starts the Steam client API when it wakes, pumps its callbacks every frame, and shuts it down.
 /// </summary>
-public class SteamManager : Singleton<SteamManager>, IDisposable
+public class SteamManager : Singleton<SteamManager>
 {
     public static bool Initialized { get; private set; }
 
@@ -23,8 +22,6 @@ public class SteamManager : Singleton<SteamManager>, IDisposable
         if (Initialized)
             SteamAPI.RunCallbacks();
     }
-
-    void OnDestroy() => Dispose();
 
     public void Dispose()
     {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using CG.Space;
 using ResourceAssets;
+using Steamworks;
 using UnityEngine;
 using Xunit;
 
@@ -121,12 +122,17 @@ public class DataTests : EngineTest
     [Fact]
     public void TrackedMetricActivatesDeactivatesAndCleans()
     {
+        SteamHost.Reset();
+        SteamHost.Stats["KILLS"] = 0;
+        new GameObject("Steam").AddComponent<SteamManager>();
         new GameObject("Steam").AddComponent<SteamService>();
         var metric = ScriptableObject.CreateInstance<TrackedMetric>();
+        metric.SteamID = "KILLS";
         metric.Metric = new PlayerMetric();
 
         metric.Activate(5);
         Assert.Equal(5, metric.Metric.Progress);
+        Assert.Equal(5, SteamHost.Stats["KILLS"]);
         Assert.Equal(5, metric.Deactivate());
         metric.Clean();
         Assert.Equal(0, metric.Metric.Progress);

@@ -99,7 +99,7 @@ public class SteamTests : EngineTest
     public void AnOverlayJoinRequestJoinsUntilLeft()
     {
         var lobby = SteamHost.NewLobby(Friend);
-        SteamHost.OverlayJoinRequest(lobby, Friend);
+        SteamHost.OverlayJoinRequest(lobby);
         RunFrames(2);
         Assert.Equal(new[] { Friend, SteamHost.LocalUser }, _steam.GetMembers());
 
@@ -208,17 +208,5 @@ public class SteamTests : EngineTest
         Object.Destroy(_steam);
 
         Assert.False(SteamManager.Initialized);
-    }
-
-    [Fact]
-    public void TrackedMetricProgressReachesSteam()
-    {
-        var metric = ScriptableObject.CreateInstance<TrackedMetric>();
-        metric.SteamID = "KILLS";
-        metric.Metric = new PlayerMetric();
-
-        metric.Activate(4);
-
-        Assert.Equal(4, SteamHost.Stats["KILLS"]);
     }
 }

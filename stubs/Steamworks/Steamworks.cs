@@ -23,19 +23,19 @@ namespace Steamworks
     }
 
     public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-    public enum ELobbyType { k_ELobbyTypePrivate, k_ELobbyTypeFriendsOnly, k_ELobbyTypePublic }
+    public enum ELobbyType { k_ELobbyTypeFriendsOnly = 1 }
     public enum EFriendFlags { k_EFriendFlagAll = 0xFFFF }
-    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal, k_EGamepadTextInputModePassword }
-    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine, k_EGamepadTextInputLineModeMultipleLines }
+    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal }
+    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine }
 
     public struct LobbyInvite_t { public ulong m_ulSteamIDUser, m_ulSteamIDLobby; }
-    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; public uint m_EChatRoomEnterResponse; }
-    public struct LobbyCreated_t { public EResult m_eResult; public ulong m_ulSteamIDLobby; }
-    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby, m_steamIDFriend; }
+    public struct LobbyEnter_t { public ulong m_ulSteamIDLobby; }
+    public struct LobbyCreated_t { public EResult m_eResult; }
+    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; }
     public struct GameOverlayActivated_t { public byte m_bActive; }
-    public struct GamepadTextInputDismissed_t { public bool m_bSubmitted; public uint m_unSubmittedText; }
-    public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
-    public struct UserAchievementStored_t { public ulong m_nGameID; public string m_rgchAchievementName; }
+    public struct GamepadTextInputDismissed_t { }
+    public struct UserStatsStored_t { }
+    public struct UserAchievementStored_t { }
     public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
 
     public sealed class Callback<T>
@@ -117,23 +117,18 @@ namespace Steamworks
         public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
             SteamAPI.Check();
-            var created = new LobbyCreated_t { m_eResult = SteamHost.CreateLobbyResult };
-            if (created.m_eResult == EResult.k_EResultOK)
-                created.m_ulSteamIDLobby = (ulong)SteamHost.NewLobby(SteamHost.LocalUser);
-            SteamHost.Post(created);
-            if (created.m_eResult == EResult.k_EResultOK)
-                SteamHost.Post(new LobbyEnter_t { m_ulSteamIDLobby = created.m_ulSteamIDLobby, m_EChatRoomEnterResponse = 1 });
+            SteamHost.Post(new LobbyCreated_t { m_eResult = SteamHost.CreateLobbyResult });
+            if (SteamHost.CreateLobbyResult == EResult.k_EResultOK)
+                SteamHost.Post(new LobbyEnter_t { m_ulSteamIDLobby = (ulong)SteamHost.NewLobby(SteamHost.LocalUser) });
             return new SteamAPICall_t(++_calls);
         }
 
-        // Enters a lobby that exists (response 1); otherwise the answer is 2, "doesn't exist".
         public static SteamAPICall_t JoinLobby(CSteamID steamIDLobby)
         {
             SteamAPI.Check();
-            bool exists = SteamHost.lobbies.TryGetValue(steamIDLobby, out var lobby);
-            if (exists && !lobby.Members.Contains(SteamHost.LocalUser))
+            if (SteamHost.lobbies.TryGetValue(steamIDLobby, out var lobby) && !lobby.Members.Contains(SteamHost.LocalUser))
                 lobby.Members.Add(SteamHost.LocalUser);
-            SteamHost.Post(new LobbyEnter_t { m_ulSteamIDLobby = (ulong)steamIDLobby, m_EChatRoomEnterResponse = exists ? 1u : 2u });
+            SteamHost.Post(new LobbyEnter_t { m_ulSteamIDLobby = (ulong)steamIDLobby });
             return new SteamAPICall_t(++_calls);
         }
 
@@ -252,7 +247,7 @@ namespace Steamworks
         {
             SteamAPI.Check();
             if (SteamHost.StoreStatsSucceeds)
-                SteamHost.Post(new UserStatsStored_t { m_eResult = EResult.k_EResultOK });
+                SteamHost.Post(new UserStatsStored_t());
             return SteamHost.StoreStatsSucceeds;
         }
     }
@@ -330,8 +325,8 @@ namespace Steamworks
         public static void ReceiveInvite(CSteamID from, CSteamID lobby) =>
             Post(new LobbyInvite_t { m_ulSteamIDUser = (ulong)from, m_ulSteamIDLobby = (ulong)lobby });
 
-        public static void OverlayJoinRequest(CSteamID lobby, CSteamID friend) =>
-            Post(new GameLobbyJoinRequested_t { m_steamIDLobby = lobby, m_steamIDFriend = friend });
+        public static void OverlayJoinRequest(CSteamID lobby) =>
+            Post(new GameLobbyJoinRequested_t { m_steamIDLobby = lobby });
 
         public static void OverlayActivated(bool active) => Post(new GameOverlayActivated_t { m_bActive = active ? (byte)1 : (byte)0 });
 
@@ -339,7 +334,7 @@ namespace Steamworks
         public static void SubmitText(string text)
         {
             enteredText = text.Length > textCharMax ? text.Substring(0, (int)textCharMax) : text;
-            Post(new GamepadTextInputDismissed_t { m_bSubmitted = true, m_unSubmittedText = (uint)enteredText.Length });
+            Post(new GamepadTextInputDismissed_t());
         }
 
         public static void CancelText()

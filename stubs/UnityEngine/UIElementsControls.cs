@@ -9,10 +9,7 @@ using UnityEngine.UIElements;
 
 namespace UnityEngine.UIElements
 {
-    public class BindableElement : VisualElement
-    {
-        public string bindingPath { get; set; }
-    }
+    public class BindableElement : VisualElement { }
 
     public class TemplateContainer : BindableElement { }
 
@@ -123,8 +120,8 @@ namespace UnityEngine.UIElements
         {
             _panel ??= new Panel { document = this };
             _root?.SetPanel(null);
-            _root = new TemplateContainer { name = name };
-            if (_visualTreeAsset) _visualTreeAsset.CloneTree(_root);
+            _root = _visualTreeAsset ? _visualTreeAsset.CloneTree(null) : new TemplateContainer();
+            _root.name = name;
             _root.SetPanel(_panel);
             return _root;
         }
@@ -142,23 +139,11 @@ namespace UnityEngine.UIElements
         }
 
 
-        public TemplateContainer CloneTree()
-        {
-            var container = new TemplateContainer();
-            CloneTree(container);
-            return container;
-        }
-
         public TemplateContainer CloneTree(string bindingPath)
         {
-            var container = CloneTree();
-            container.bindingPath = bindingPath;
+            var container = new TemplateContainer();
+            foreach (var x in _uxml.Elements()) Build(x, container);
             return container;
-        }
-
-        public void CloneTree(VisualElement target)
-        {
-            foreach (var x in _uxml?.Elements() ?? new XElement[0]) Build(x, target);
         }
 
         // A tag names a UI Toolkit type, or by its XML namespace or its full name one of the

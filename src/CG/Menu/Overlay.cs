@@ -12,7 +12,6 @@ namespace CG.Menu
     {
         public override void ExitMenu()
         {
-            StaticEnumerations.OnSceneChangedEvent -= ExitMenu;
             base.ExitMenu();
             gameObject.SetActive(false);
         }
