@@ -12,6 +12,7 @@ namespace CG.Menu
     {
         public override void ExitMenu()
         {
+            StaticEnumerations.OnSceneChangedEvent -= ExitMenu;
             base.ExitMenu();
             gameObject.SetActive(false);
         }
