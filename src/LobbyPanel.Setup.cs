@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using CG;
 using CG.Client;
+using CG.Client.PlayerData;
 using CG.Network;
 using CG.Network.Photon;
+using CG.Type.Sound;
 using Photon.Pun;
 using SYSALIN.Cloud;
 using UI.Common.Elements;
@@ -12,6 +14,7 @@ using UI.Mutators;
 using UI.Settings;
 using UnityEngine;
 using UnityEngine.UIElements;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
 using Player = Photon.Realtime.Player;
 
 /// <summary>
@@ -56,11 +59,12 @@ public partial class LobbyPanel
         _playerNamesToggle.RegisterValueChangedCallback(OnPlayerNamesToggleChanged);
         _configButton.RegisterCallback<ClickEvent>(_ => OnConfigToggled());
         _playerLimitVE.ValueChanged += OnPlayerLimitChanged;
-        // Registered before the menu's own handler, which then sees the new privacy.
+        // Registered before the menu's own handler, which then sees the new privacy; the settings
+        // are published on the next tick, once that handler has applied the forced limit.
         _privateGameToggle.RegisterValueChangedCallback(e =>
         {
             ClientConfig.Instance.data.groups[ClientConfig.PublicPrivateKey].p_isPrivate = e.newValue;
-            ApplyPublicPrivateSettings(() => { });
+            _privateGameToggle.schedule.Execute(() => ApplyPublicPrivateSettings(() => { }));
         });
     }
 
@@ -130,7 +134,8 @@ public partial class LobbyPanel
         public LobbyBuddy(bool isSelf = false) => _isSelf = isSelf;
 
         /// <summary>
-        /// Takes the entry's elements and icon; one's own entry also gets its mic toggle.
+        /// Takes the entry's elements and icon, hears the voice hub and shows the player's
+        /// cosmetics; one's own entry also gets its mic toggle.
         /// </summary>
         public void Bind(Player player)
         {
@@ -142,11 +147,24 @@ public partial class LobbyPanel
             MicLabel = Root.Q<Label>("lobby-buddy__mic-label");
             VoipIcon = Root.Q<StateVE>("lobby-buddy__voip");
             Icon = Root.Q("lobby-buddy__icon");
-            _iconAnim = DefaultIconAnim.Create(player.CustomProperties["CUSTOM_AIO_KEY"]?.ToString());
+            // A projection icon, so that it takes the projection colour (ProjectionColorChanged).
+            _iconAnim = PlayerProjectionMenuIconAnim.Create(player.CustomProperties["CUSTOM_AIO_KEY"]?.ToString(), null);
+            FMODVicePresident.Instance.OnMicrophoneMuteChanged += MicrophoneMuteChanged;
+            FMODVicePresident.Instance.OnMuteStateChanged += MuteStateChanged;
+            CosmeticsChanged(player.CustomProperties);
             if (!_isSelf)
                 return;
             Mic.RegisterValueChangedCallback(MicTogglePressed);
             UpdateMic(!LobbyVoiceController.LocalMuteSetting);
+        }
+
+        // Shows the projection and its colour that the player's properties hold.
+        public void CosmeticsChanged(Hashtable properties)
+        {
+            if (properties["COSMETIC_Projection"] is ProjectionCosmetic projection)
+                ProjectionChanged(projection);
+            if (properties["COSMETIC_ProjectionColor"] is ProjectionColorCosmetic color)
+                ProjectionColorChanged(color);
         }
     }
 }

@@ -161,7 +161,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
         //If we are currently in a room, update
         if (PhotonNetwork.CurrentRoom != null)
         {
-            AddPlayerToPanel(PhotonNetwork.LocalPlayer);
+            foreach (var player in PhotonNetwork.CurrentRoom.Players.Values) AddPlayerToPanel(player);
             
             LobbyVoiceController.OnUpdateLobbyVoice.Invoke();
         }
@@ -435,6 +435,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
         if (_lobbyBuddies.TryGetValue(targetPlayer, out LobbyBuddy lobbyBuddy))
         {
             lobbyBuddy.Root.RegisterOneTimeCallback<AttachToPanelEvent>((e) => lobbyBuddy.Root.SetData(targetPlayer));
+            lobbyBuddy.CosmeticsChanged(changedProps);
         }
         else
         {
@@ -612,6 +613,8 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
         {
             Root.RemoveFromHierarchy();
             _iconAnim.DisposeAll();
+            FMODVicePresident.Instance.OnMicrophoneMuteChanged -= MicrophoneMuteChanged;
+            FMODVicePresident.Instance.OnMuteStateChanged -= MuteStateChanged;
             Disposable.NullOut(this);
         }
         

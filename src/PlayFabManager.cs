@@ -3,7 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using CG;
+using CG.Client.PlayerData;
 using CG.DataTable;
+using Photon.Pun;
 using PlayFab;
 using PlayFab.ClientModels;
 using Steamworks;
@@ -33,12 +36,27 @@ public class PlayFabManager : Singleton<PlayFabManager>
         {
             SimpleCloudID.Instance.CloudID = result.PlayFabId;
             isLoggedIn = true;
+            StartCoroutine(PublishLocalPlayer());
             PlayFabClientAPI.GetTitleData(new GetTitleDataRequest(), data =>
             {
                 foreach (var entry in data.Data)
                     PlayfabTitleInfoCache.Data[entry.Key] = entry.Value;
             }, PlayFabGenericErrorHandler("GetTitleData"));
         }, PlayFabGenericErrorHandler("Login"));
+    }
+
+    /// <summary>
+    /// Once there is a local Photon player, the others know it by its cloud ID, its Steam name and
+    /// the cosmetic it wears of each type: the default, as none is chosen.
+    /// </summary>
+    IEnumerator PublishLocalPlayer()
+    {
+        yield return new WaitUntil(() => PhotonNetwork.LocalPlayer != null);
+        PhotonNetwork.LocalPlayer.NickName = SteamFriends.GetPersonaName();
+        var properties = new ExitGames.Client.Photon.Hashtable { { "CUSTOM_AIO_KEY", SimpleCloudID.Instance.GetCloudID() } };
+        foreach (StaticEnumerations.CosmeticType type in Enum.GetValues(typeof(StaticEnumerations.CosmeticType)))
+            properties["COSMETIC_" + type] = PlayerCosmeticsData.Provider.GetCosmeticMenu().GetDefaultCosmetic(type);
+        PhotonNetwork.LocalPlayer.SetCustomProperties(properties);
     }
 
     /// <summary>
@@ -70,11 +88,11 @@ public class PlayFabManager : Singleton<PlayFabManager>
         PlayfabTitleInfoCache.Data.TryGetValue(key, out var words) ? words.Split(',').Select(w => w.Trim()).Where(w => w != "") : Enumerable.Empty<string>();
 
     public bool IsNameInappropriate(string name) =>
-        Words("InappropriateWords").Any(w => name.Contains(w, StringComparison.OrdinalIgnoreCase));
+        Words("InappropriateWords").Any(w => name?.Contains(w, StringComparison.OrdinalIgnoreCase) == true);
 
-    // Each censored word is replaced by asterisks.
+    // Each censored word is replaced by asterisks; no text (a cancelled entry) reads as empty.
     public string TryCensorShounen(string text) =>
-        Words("CensoredWords").Aggregate(text, (t, w) => Regex.Replace(t, Regex.Escape(w), new string('*', w.Length), RegexOptions.IgnoreCase));
+        Words("CensoredWords").Aggregate(text ?? "", (t, w) => Regex.Replace(t, Regex.Escape(w), new string('*', w.Length), RegexOptions.IgnoreCase));
 
     // Part of the name is hidden by censoring.
     public bool IsNameHiddenCensored(string text) => text.Contains('*');

@@ -2,6 +2,7 @@ using System.Linq;
 using CG;
 using CG.Client;
 using CG.Client.Player;
+using CG.Client.PlayerData;
 using CG.DataTable;
 using CG.GameLoopStateMachine;
 using CG.Menu;
@@ -51,12 +52,12 @@ public class MenuTests : EngineTest
         _player = new GameObject().AddComponent<LocalPlayer>();
         _player.gameObject.AddComponent<PhotonView>();
         _player.gameObject.AddComponent<PlayerManager>();
+        RunFrames(2);
         _menu = new GameObject("Menu").AddComponent<EscapeMenu>();
         _menu.UIDoc = _menu.gameObject.AddComponent<UIDocument>();
         _menu.UIDoc.visualTreeAsset = Resources.Load<VisualTreeAsset>("EscapeMenu");
         _menu.LobbyBuddyPrefab = Resources.Load<VisualTreeAsset>("LobbyBuddy");
         _menu._mainMenu = new GameObject().AddComponent<MainMenu>();
-        RunFrames(2);
     }
 
     string Me => SimpleCloudID.Instance.GetCloudID();
@@ -69,11 +70,10 @@ public class MenuTests : EngineTest
     void Show(ClientState state = null, bool room = true, StaticEnumerations.PlayerType type = StaticEnumerations.PlayerType.Clone)
     {
         _player.Type = type;
-        if (room)
+        if (room && !PhotonNetwork.InRoom)
         {
             PhotonHost.CreateRoom();
-            PhotonNetwork.LocalPlayer.NickName = "Me";
-            PhotonNetwork.LocalPlayer.CustomProperties["CUSTOM_AIO_KEY"] = Me;
+            RunFrames(1);
         }
         ClientGame.Instance.ChangeState(state ?? StatePreGame.Instance);
         MenuStack.Push(_menu);
@@ -173,7 +173,9 @@ public class MenuTests : EngineTest
         var toggle = _menu.Root.Q<Toggle>("lobby-private-game-toggle");
         var limit = _menu.Root.Q<SliderIntSettingEntryVE>("lobby-player-limit");
         toggle.value = true;
+        RunFrames(1);
         Assert.Equal(4, limit.Value);
+        Assert.Equal(4, PhotonNetwork.CurrentRoom.CustomProperties[PublicPrivateConfig.PlayerLimitKey]);
         Assert.Equal(428, Q("lobby-panel__mid-column").style.width.value.value);
         Assert.Equal(DisplayStyle.Flex, Q("lobby-name").parent.parent.style.display.value);
         toggle.value = false;
@@ -254,7 +256,7 @@ public class MenuTests : EngineTest
     }
 
     [Fact]
-    public void TheMasterPromotesAndKicks()
+    public void TheMasterKicksAndPromotingClosesTheMenu()
     {
         Show();
         var def = PhotonHost.Join("Def", Aio("def"));
@@ -265,7 +267,9 @@ public class MenuTests : EngineTest
         Entry("def").Q("lobby-buddy__promote").SendEvent(new ClickEvent());
         Assert.Same(def, PhotonNetwork.MasterClient);
         Assert.Equal(0, MenuStack.Count);
-        Assert.Equal(DisplayStyle.None, Entry("def").Q("lobby-buddy__promote").style.display.value);
+        Assert.Same(StateInGame.Instance, ClientGame.Instance.CurrentPlayerState);
+        PhotonHost.Leave(def);
+        Show();
         Entry(Me).Q("lobby-buddy__kick").SendEvent(new ClickEvent());
         RunFrames(1);
         Assert.False(PhotonNetwork.InRoom);
@@ -324,5 +328,71 @@ public class MenuTests : EngineTest
         Assert.False(LobbyVoiceController.LocalMuteSetting);
         Assert.True(entry.Q("lobby-buddy__voip").ClassListContains("off"));
         Assert.Equal(DisplayStyle.None, entry.Q("lobby-buddy__mic-label").style.display.value);
+    }
+
+    [Fact]
+    public void TheLocalPlayerIsKnownByItsCloudIDSteamNameAndCosmetics()
+    {
+        SteamHost.PersonaName = "Ann";
+        Show();
+        Assert.Equal("Ann", Entry(Me).Q<Label>("lobby-buddy__name").text);
+        Assert.DoesNotContain(Logs, l => l.Contains("THIS IS VERY WRONG"));
+        PhotonHost.Join("Def", Aio("def"));
+        Click("join-ready");
+        RunFrames(1);
+        Assert.True(Entry(Me).ClassListContains("player-ready"));
+    }
+
+    [Fact]
+    public void EnteringListsTheHubsMutatorsAndEveryPlayerInTheRoom()
+    {
+        Show();
+        Assert.Equal(new[] { "LowGravity", "Fog" }, Q("lobby-mutators").Children().Cast<Label>().Select(l => l.text));
+        PhotonHost.Join("Def", Aio("def"));
+        _menu.RequestExitMenu();
+        PhotonHost.Join("Ghi", Aio("ghi"));
+        Show();
+        Assert.Equal(new[] { Me, "def", "ghi" }, Q("lobby-panel__player-container").Children().Select(e => e.name));
+    }
+
+    [Fact]
+    public void AMenuNeverOpenedIsInitialisedWhenStartedSoItIsDestroyedCleanly()
+    {
+        RunFrames(1);
+        Object.Destroy(_menu.gameObject);
+        Assert.DoesNotContain(Logs, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void CancellingTheSteamKeyboardOnTheLobbyNameIsHarmless()
+    {
+        new GameObject().AddComponent<SteamService>();
+        Screen.currentResolution = new Resolution { width = 2560, height = 1440 };
+        Show();
+        Q("lobby-name").SendEvent(new FocusInEvent());
+        SteamHost.CancelText();
+        RunFrames(1);
+        Screen.currentResolution = new Resolution { width = 1920, height = 1080 };
+        Assert.DoesNotContain(Logs, l => l.Contains("Exception"));
+    }
+
+    [Fact]
+    public void EntriesShowVoiceStatesAndCosmeticsUntilThePlayerLeaves()
+    {
+        var flame = new ProjectionCosmetic();
+        var red = new ProjectionColorCosmetic { Material = new Material() };
+        Show();
+        var def = PhotonHost.Join("Def", new Hashtable { { "CUSTOM_AIO_KEY", "def" }, { "COSMETIC_Projection", flame } });
+        var icon = (PlayerProjectionMenuIconAnim)_menu._lobbyPanel._lobbyBuddies[def]._iconAnim;
+        Assert.Same(flame, ((PlayerProjectionMenuIconAnim)icon._converted).Projection);
+        def.SetCustomProperties(new Hashtable { { "COSMETIC_ProjectionColor", red } });
+        Assert.Same(red.Material, icon.ProjectionColorMaterial);
+        FMODVicePresident.Instance.MuteStateChanged("def", true);
+        Assert.True(Entry("def").Q("lobby-buddy__voip").ClassListContains("muted"));
+        FMODVicePresident.Instance.MicrophoneMuteChanged("def", false);
+        Assert.True(Entry("def").Q("lobby-buddy__voip").ClassListContains("off"));
+        PhotonHost.Leave(def);
+        FMODVicePresident.Instance.MuteStateChanged("def", false);
+        FMODVicePresident.Instance.MicrophoneMuteChanged("def", true);
     }
 }

@@ -8,7 +8,7 @@ namespace CG
         public enum PlayerType { None, Clone, Spectator, Sim, Remote }
         public enum Scene { HomeRoom, Gameplay }
         public enum VoipIconState { On, Off, Muted }
-        public enum CosmeticType { Projection }
+        public enum CosmeticType { Projection, ProjectionColor }
 
         // The room property that holds whether the lobby is private; also the config group's key.
         public const string PublicPrivateKey = "PublicPrivate";

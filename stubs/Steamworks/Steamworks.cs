@@ -173,6 +173,12 @@ namespace Steamworks
 
     public static class SteamFriends
     {
+        public static string GetPersonaName()
+        {
+            SteamAPI.Check();
+            return SteamHost.PersonaName;
+        }
+
         public static int GetFriendCount(EFriendFlags iFriendFlags)
         {
             SteamAPI.Check();
@@ -280,6 +286,7 @@ namespace Steamworks
 
         public static readonly CSteamID LocalUser = new CSteamID(76561197960265729);
         public static bool Running, OnSteamDeck, StoreStatsSucceeds;
+        public static string PersonaName;
         public static EResult CreateLobbyResult;
         public static List<CSteamID> Friends;
         public static HashSet<uint> InstalledDlc;
@@ -298,6 +305,7 @@ namespace Steamworks
             lobbies = new Dictionary<CSteamID, Lobby>();
             enteredText = null;
             Running = StoreStatsSucceeds = true;
+            PersonaName = "Player";
             OnSteamDeck = false;
             CreateLobbyResult = EResult.k_EResultOK;
             Friends = new List<CSteamID>();

@@ -10,8 +10,9 @@ using UnityEngine.UIElements;
 namespace UI.Core
 {
     /// <summary>
-    /// A screen of the menus, shown by its document. MenuStack initialises it when first opened
-    /// and enters it on each opening; it is updated each frame while it is on top.
+    /// A screen of the menus, shown by its document. It is initialised once, when the engine
+    /// starts it or at its first opening if that comes first; MenuStack enters it on each opening;
+    /// it is updated each frame while it is on top.
     /// </summary>
     public abstract class MenuScreen : MonoBehaviour
     {
@@ -21,6 +22,15 @@ namespace UI.Core
         public VisualElement Root => m_doc.rootVisualElement;
 
         public virtual void OnInitialize() { }
+
+        public void Start()
+        {
+            if (_initialized)
+                return;
+            _initialized = true;
+            OnInitialize();
+        }
+
         public virtual void OnEnter() { }
         public virtual void OnUpdate() { }
         public virtual bool OnExit(bool force = false) => true;
@@ -59,17 +69,20 @@ namespace UI.Core
         {
             _screens.RemoveAll(s => !s || s == screen);
             _screens.Add(screen);
-            if (!screen._initialized)
-            {
-                screen._initialized = true;
-                screen.OnInitialize();
-            }
+            screen.Start();
             screen.OnEnter();
         }
 
         public static void Remove(MenuScreen screen) => _screens.Remove(screen);
 
-        public static void Clear() => _screens.Clear();
+        // Each screen, the top one first, is closed as a close does; then the stack is empty.
+        public static void Clear()
+        {
+            foreach (var screen in _screens.ToArray().Reverse())
+                if (screen)
+                    screen.RequestExitMenu();
+            _screens.Clear();
+        }
     }
 
     /// <summary>

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
+using CG.DataTable;
 using UnityEngine.UIElements;
 
 namespace UI.Mutators
 {
     /// <summary>
-    /// The list of the game's mutators, one label each.
+    /// The list of the game's mutators, one label each; an empty source loads the hub's.
     /// </summary>
     public class MutatorsElementListVE : VisualElement
     {
@@ -14,6 +15,8 @@ namespace UI.Mutators
         {
             if (source == null)
                 return;
+            if (source.Count == 0)
+                source = PlayfabTitleInfoCache.MutatorsInt.Load(PlayFabManager.Instance.LoadMutatorsFromString);
             _source = source;
             Clear();
             foreach (var mutator in source)

@@ -39,7 +39,8 @@ namespace CG.Client.PlayerData
         {
             readonly Dictionary<StaticEnumerations.CosmeticType, Cosmetic> _defaults = new Dictionary<StaticEnumerations.CosmeticType, Cosmetic>
             {
-                [StaticEnumerations.CosmeticType.Projection] = new ProjectionCosmetic { Name = "Default" }
+                [StaticEnumerations.CosmeticType.Projection] = new ProjectionCosmetic { Name = "Default" },
+                [StaticEnumerations.CosmeticType.ProjectionColor] = new ProjectionColorCosmetic { Name = "Default" }
             };
 
             public Cosmetic GetDefaultCosmetic(StaticEnumerations.CosmeticType type) => _defaults[type];
