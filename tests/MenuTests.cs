@@ -367,12 +367,12 @@ public class MenuTests : EngineTest
     public void CancellingTheSteamKeyboardOnTheLobbyNameIsHarmless()
     {
         new GameObject().AddComponent<SteamService>();
-        Screen.currentResolution = new Resolution { width = 2560, height = 1440 };
+        Screen.currentResolution = new Resolution { width = 2560 };
         Show();
         Q("lobby-name").SendEvent(new FocusInEvent());
         SteamHost.CancelText();
         RunFrames(1);
-        Screen.currentResolution = new Resolution { width = 1920, height = 1080 };
+        Screen.currentResolution = new Resolution { width = 1920 };
         Assert.DoesNotContain(Logs, l => l.Contains("Exception"));
     }
 
