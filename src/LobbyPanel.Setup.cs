@@ -27,14 +27,14 @@ public partial class LobbyPanel
     public const string LobbyNameError = "lobby-name__error";
     public const string LobbyNameHiddenCensored = "lobby-name__hidden-censored";
 
-    static LobbyPanel s_active;
+    static LobbyPanel _active;
 
     public VisualElement MidColumn;
     public bool _settingsDirty;
 
     public LobbyPanel(EscapeMenu menu, VisualElement root)
     {
-        s_active = this;
+        _active = this;
         _root = root;
         _lobbyBuddyPrefab = menu.LobbyBuddyPrefab;
         _playersContainer = root.Q("lobby-panel__container").Q("lobby-panel__player-container");
@@ -53,7 +53,7 @@ public partial class LobbyPanel
         _lobbyNameField.RegisterCallback<FocusInEvent>(e =>
         {
             OnLobbyNameFocused(e);
-            if (SteamService.Instance && SteamService.Instance.IsSteamInBigPictureMode())
+            if (SteamService.Instance.IsSteamInBigPictureMode())
                 SteamService.Instance.SetVirtualKeyboardEnabled(_lobbyNameField.value, OnVirtualKeyboardTextInputted);
         });
         _playerNamesToggle.RegisterValueChangedCallback(OnPlayerNamesToggleChanged);
@@ -80,7 +80,7 @@ public partial class LobbyPanel
     /// </summary>
     public IEnumerator Start()
     {
-        yield return new WaitUntil(() => PhotonNetwork.LocalPlayer != null && ClientGame.Instance != null && ClientGame.Instance.LocalPlayer != null);
+        yield return new WaitUntil(() => PhotonNetwork.LocalPlayer != null && ClientGame.Instance.LocalPlayer != null);
         if (PhotonNetwork.LocalPlayer.CustomProperties[PlayerReadyRPC.CustomPropertyKey] == null)
             PhotonNetwork.LocalPlayer.SetCustomProperty(PlayerReadyRPC.CustomPropertyKey, false);
         _playerLimitVE.SetValueWithoutNotify(Config.p_playerLimit);
@@ -94,12 +94,10 @@ public partial class LobbyPanel
     /// </summary>
     public static void SetPlayerReady(string cloudID, bool ready)
     {
-        if (s_active == null)
-            return;
-        s_active._playersContainer.Q(cloudID)?.ToggleClass(PlayerReadyRPC.CustomPropertyKey, ready);
+        _active._playersContainer.Q(cloudID)?.ToggleClass(PlayerReadyRPC.CustomPropertyKey, ready);
         if (cloudID == SimpleCloudID.Instance.GetCloudID())
             PhotonNetwork.LocalPlayer.SetCustomProperty(PlayerReadyRPC.CustomPropertyKey, ready);
-        s_active.OnRoomPropertiesUpdate(null);
+        _active.OnRoomPropertiesUpdate(null);
     }
 
     public void SetPublicPrivateInfoDirty() => _settingsDirty = true;

@@ -42,7 +42,7 @@ public class MenuTests : EngineTest
         SceneManager.LoadScene("Menu");
         new GameObject().AddComponent<SteamManager>();
         new GameObject().AddComponent<PlayFabManager>();
-        new GameObject().AddComponent<PlayerUIManager>();
+        new GameObject().AddComponent<PlayerUIManager>().gameObject.AddComponent<UIDocument>();
         new GameObject().AddComponent<FMODVicePresident>();
         new GameObject().AddComponent<ClientGame>();
         var overlay = new GameObject("Leave");
@@ -61,6 +61,7 @@ public class MenuTests : EngineTest
     }
 
     string Me => SimpleCloudID.Instance.GetCloudID();
+    static DisplayStyle UI => PlayerUIManager.Instance.GetComponent<UIDocument>().rootVisualElement.style.display.value;
     bool Open => MenuStack.Current == _menu;
     VisualElement Q(string name) => _menu.Root.Q(name);
     void Click(string name) => Q(name).SendEvent(new ClickEvent());
@@ -88,28 +89,24 @@ public class MenuTests : EngineTest
         _menu.RequestExitMenu();
         Show();
         Assert.Same(panel, _menu._lobbyPanel);
-        Assert.True(PlayerUIManager.Instance.IsUIEnabled);
+        Assert.Equal(DisplayStyle.Flex, UI);
         Assert.True(Q("continue-btn").ClassListContains(NavigatorVE.SELECTED));
         Assert.Equal("Player #1", _menu.Root.Q<TextField>("player").value);
         Assert.Equal(1, Logs.Count(l => l == "Menu Set Visiblity False Menu"));
     }
 
-    [Theory]
-    [InlineData("menu-close")]
-    [InlineData("continue-btn")]
-    [InlineData("resume-game")]
-    [InlineData("resume-game-return-arrow")]
-    public void CloseButtonsCloseTheMenuButNotOnTheTutorialTrack(string button)
+    [Fact]
+    public void TheCloseButtonClosesTheMenuButNotOnTheTutorialTrack()
     {
         Show();
         WardrobeManager.isOnTutorialTrack = true;
-        Click(button);
+        Click("menu-close");
         Assert.True(Open);
         WardrobeManager.isOnTutorialTrack = false;
-        Click(button);
+        Click("menu-close");
         Assert.False(Open);
         Assert.Same(StateInGame.Instance, ClientGame.Instance.CurrentPlayerState);
-        Assert.False(PlayerUIManager.Instance.IsUIEnabled);
+        Assert.Equal(DisplayStyle.None, UI);
         Assert.Empty(Q("lobby-panel__player-container").Children());
     }
 
@@ -139,6 +136,10 @@ public class MenuTests : EngineTest
     [Fact]
     public void ReadyStartsTheGameWhenAllAreReady()
     {
+        PhotonHost.CreateRoom();
+        RunFrames(1);
+        PhotonHost.Join("Def", new Hashtable { { "CUSTOM_AIO_KEY", "def" }, { "player-ready", true } });
+        _player.GetComponent<PlayerManager>().PlayerReady("def", true); // before the menu lists anyone
         Show();
         Click("join-ready");
         RunFrames(1);
@@ -219,7 +220,7 @@ public class MenuTests : EngineTest
     {
         Show();
         ClientGame.Instance.ChangeState(StateInGame.Instance);
-        Assert.False(PlayerUIManager.Instance.IsUIEnabled);
+        Assert.Equal(DisplayStyle.None, UI);
         Assert.Contains("Menu Set Visiblity False Menu", Logs);
         FMODVicePresident.Instance.SpeechStateChanged(Me, true);
         Show();

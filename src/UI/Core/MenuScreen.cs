@@ -17,7 +17,7 @@ namespace UI.Core
     public abstract class MenuScreen : MonoBehaviour
     {
         public UIDocument m_doc;
-        internal bool _initialized;
+        bool _initialized;
 
         public VisualElement Root => m_doc.rootVisualElement;
 
@@ -55,7 +55,7 @@ namespace UI.Core
         /// they are this client's own.
         /// </summary>
         public static (StaticEnumerations.PlayerType, string) ParseCurrentSteamLobbyData() =>
-            (LocalPlayer.Instance ? LocalPlayer.Instance.Type : StaticEnumerations.PlayerType.None, SimpleCloudID.Instance.GetCloudID());
+            (LocalPlayer.Instance.Type, SimpleCloudID.Instance.GetCloudID());
     }
 
     public static class MenuStack
@@ -90,14 +90,11 @@ namespace UI.Core
     /// </summary>
     public abstract class UIManagerBase<T> : Singleton<T> where T : UIManagerBase<T>
     {
-        public bool IsUIEnabled { get; private set; }
-
         public void EnableUI() => SetUI(true);
         public void DisableUI() => SetUI(false);
 
         void SetUI(bool enabled)
         {
-            IsUIEnabled = enabled;
             var document = GetComponent<UIDocument>();
             if (document)
                 document.rootVisualElement.SetActive(enabled);
