@@ -334,7 +334,7 @@ public class MenuTests : EngineTest
     [Fact]
     public void TheLocalPlayerIsKnownByItsCloudIDSteamNameAndCosmetics()
     {
-        SteamHost.PersonaName = "Ann";
+        SteamHost.PersonaNames[SteamHost.LocalUser] = "Ann";
         Show();
         Assert.Equal("Ann", Entry(Me).Q<Label>("lobby-buddy__name").text);
         Assert.DoesNotContain(Logs, l => l.Contains("THIS IS VERY WRONG"));

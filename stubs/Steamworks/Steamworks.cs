@@ -168,11 +168,7 @@ namespace Steamworks
 
     public static class SteamFriends
     {
-        public static string GetPersonaName()
-        {
-            SteamAPI.Check();
-            return SteamHost.PersonaName;
-        }
+        public static string GetPersonaName() => GetFriendPersonaName(SteamHost.LocalUser);
 
         public static int GetFriendCount(EFriendFlags iFriendFlags)
         {
@@ -287,7 +283,6 @@ namespace Steamworks
 
         public static readonly CSteamID LocalUser = new CSteamID(76561197960265729);
         public static bool Running, OnSteamDeck, StoreStatsSucceeds;
-        public static string PersonaName;
         public static EResult CreateLobbyResult;
         public static List<CSteamID> Friends;
         public static Dictionary<CSteamID, string> PersonaNames;
@@ -307,11 +302,10 @@ namespace Steamworks
             lobbies = new Dictionary<CSteamID, Lobby>();
             enteredText = null;
             Running = StoreStatsSucceeds = true;
-            PersonaName = "Player";
             OnSteamDeck = false;
             CreateLobbyResult = EResult.k_EResultOK;
             Friends = new List<CSteamID>();
-            PersonaNames = new Dictionary<CSteamID, string>();
+            PersonaNames = new Dictionary<CSteamID, string> { [LocalUser] = "Player" };
             InstalledDlc = new HashSet<uint>();
             Stats = new Dictionary<string, int>();
             Achievements = new Dictionary<string, bool>();
