@@ -11,6 +11,8 @@ public class AppManager : Singleton<AppManager>
     public void OpenSteamDialog(GameObject prefab, SteamInviteDialogConfiguration configuration)
     {
         prefab.GetComponent<SteamInviteDialog>().Configuration = configuration;
+        // An open dialog is closed first, so that it opens again naming the new friend.
+        prefab.SetActive(false);
         prefab.SetActive(true);
     }
 }

@@ -69,7 +69,11 @@ public class PlayerInputSystem : Opsive.Shared.Input.PlayerInput
         _listeners = null;
     }
 
-    public void OnDisable() => OnDestroy();
+    public void OnDisable()
+    {
+        StopAllCoroutines();
+        OnDestroy();
+    }
 
     public void UpdateInputActions()
     {

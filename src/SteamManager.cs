@@ -23,6 +23,8 @@ public class SteamManager : Singleton<SteamManager>
             SteamAPI.RunCallbacks();
     }
 
+    void OnDestroy() => Dispose();
+
     public void Dispose()
     {
         Initialized = false;

@@ -182,12 +182,13 @@ public class CloudTests : EngineTest
     public void AchievementProgressAndTheSessionKeepTheirCloudContentThroughAWriteBack()
     {
         var id = NewGuid();
-        CloudCodeService.SetValue("progress", $"{{\"{id}\":{{\"count\":3}}}}");
-        CloudCodeService.SetValue("session", "{\"count\":3}");
+        const string content = "{\"count\":3,\"startedAt\":\"2025-03-14T09:05:00-07:00\"}";
+        CloudCodeService.SetValue("progress", $"{{\"{id}\":{content}}}");
+        CloudCodeService.SetValue("session", content);
         CloudProfileWriter.WriteProfile(new PlayerProfile(RunUntil(CloudProfileReader.GetProfile())));
         var readBack = new PlayerProfile(RunUntil(CloudProfileReader.GetProfile()));
-        Assert.Equal("{\"count\":3}", JsonConvert.SerializeObject(readBack.Achievements.Data[id]));
-        Assert.Equal("{\"count\":3}", JsonConvert.SerializeObject(readBack.PreservedSession));
+        Assert.Equal(content, JsonConvert.SerializeObject(readBack.Achievements.Data[id]));
+        Assert.Equal(content, JsonConvert.SerializeObject(readBack.PreservedSession));
     }
 
     [Fact]

@@ -110,4 +110,23 @@ public class InputTests : EngineTest
         PlayerMatchData.Local.SetKeybinds(southpaw.id);
         Assert.Equal(standard.id, input._activeInputMapID);
     }
+
+    [Fact]
+    public void APlayerDisabledDuringItsSetupWaitFollowsNoKeybindsOnceDestroyed()
+    {
+        var player = new GameObject();
+        player.AddComponent<UnityEngine.InputSystem.PlayerInput>().actions = ScriptableObject.CreateInstance<InputActionAsset>();
+        var input = player.AddComponent<PlayerInputSystem>();
+        input.enabled = false;
+        input.enabled = true;
+        new GameObject().AddComponent<GameSettingsManager>();
+        new GameObject().AddComponent<MatchServiceManager>();
+        ProfileInfoManager.m_CurrentProfile = new ProfileInfoManager.ProfileInfo();
+        RunFrames(1);
+        var keybinds = input._activeInputMapID;
+
+        Object.Destroy(player);
+        PlayerMatchData.Local.SetKeybinds(System.Guid.NewGuid());
+        Assert.Equal(keybinds, input._activeInputMapID);
+    }
 }

@@ -74,6 +74,13 @@ public class SteamTests : EngineTest
         Assert.Equal("Alice", dialog.UIDoc.rootVisualElement.Q<Label>("invite-from").text);
         Assert.True(_steam.JoiningGame);
 
+        var other = new CSteamID(9);
+        SteamHost.PersonaNames[other] = "Benno";
+        lobby = SteamHost.NewLobby(other);
+        SteamHost.ReceiveInvite(other, lobby);
+        RunFrames(2);
+        Assert.Equal("Benno", dialog.UIDoc.rootVisualElement.Q<Label>("invite-from").text);
+
         dialog.UIDoc.rootVisualElement.Q("invite-accept").SendEvent(new ClickEvent());
         RunFrames(1);
         Assert.Equal(lobby, _steam.CurrentLobbyId);
@@ -81,6 +88,22 @@ public class SteamTests : EngineTest
 
         _steam.AcceptGameJoin();
         Assert.Contains("[STEAM] Accepting game failed: No game to join (joinGameId = 0)", Logs);
+    }
+
+    [Fact]
+    public void TheManagerAndTheServiceMayBeDestroyedInEitherOrder()
+    {
+        Object.Destroy(SteamManager.Instance.gameObject);
+        Object.Destroy(_steam.gameObject);
+        Assert.False(SteamManager.Initialized);
+
+        new GameObject().AddComponent<SteamManager>();
+        var service = new GameObject().AddComponent<SteamService>();
+        RunFrames(1);
+        Object.Destroy(service.gameObject);
+        Object.Destroy(SteamManager.Instance.gameObject);
+        Assert.False(SteamManager.Initialized);
+        Assert.DoesNotContain(Logs, l => l.Contains("Exception"));
     }
 
     [Fact]

@@ -44,7 +44,8 @@ namespace SYSALIN.Cloud
 
     public static class JsonParser
     {
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json);
+        // Dates stay text, so that content kept as it is is written back unchanged.
+        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
     }
 
     public static class CloudFunctionMultiplexer
