@@ -62,6 +62,7 @@ public class ClonetubeUIController : MonoBehaviour
     public VisualElement _unlockAnchor;
     public VisualElement _stats;
     public EventVariable<int> _biomassAmount;
+    public EventVariable<float> _efficiencyAmount;
     public EventVariable<bool> _animationsActive;
     public List<Label> _statLabels = new();
     
@@ -190,6 +191,7 @@ public class ClonetubeUIController : MonoBehaviour
     public void Update()
     {
         _biomassAmount.NotifyVisualElementObservers();
+        _efficiencyAmount.NotifyVisualElementObservers();
     }
 
     
@@ -217,13 +219,14 @@ public class ClonetubeUIController : MonoBehaviour
         
         _initialized = true;
         _biomassAmount = new EventVariable<int>();
+        _efficiencyAmount = new EventVariable<float>();
         _animationsActive = new EventVariable<bool>(false);
         _animationsActive.OnValueChanged += OnAnimationActiveChanged;
         
-        // The efficiency label reads the biomass variable. It shows 0.0% while animations are off,
-        // and negative values are clamped to zero. Example: 0.425 gives "42.5%".
+        // The efficiency label reads the efficiency as a fraction. It shows 0.0% while animations
+        // are off, and negative values are clamped to zero. Example: 0.425 gives "42.5%".
         _efficiency.SetFormattedBinding(x => x
-            .From(_biomassAmount, (y) => y)
+            .From(_efficiencyAmount, (y) => y)
             .WithPair(x => x.From(_animationsActive, y => y))
             .Format((eff, active) =>
             {
@@ -337,6 +340,7 @@ public class ClonetubeUIController : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnEfficiencyUpdated(int percent)
     {
+        _efficiencyAmount.Value = percent / 100f;
         this.RunOnceVEAttached(() =>
         {
             // The unlock marker shows while efficiency is below the unlock cost. A negative

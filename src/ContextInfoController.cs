@@ -86,6 +86,8 @@ public class ContextInfoController : ToolClasses.Singleton<ContextInfoController
             return;
         }
         
+        // Init may run again; the handler is kept once.
+        LocalPlayer.Instance.InteractionModeChanged -= ModeChanged;
         LocalPlayer.Instance.InteractionModeChanged += ModeChanged;
 
         _initialized = true;

@@ -92,8 +92,8 @@ public class EscapeMenu : MenuScreen
             {
                 // A host of a visible room with other players gets a confirmation overlay first.
                 // The overlay closes itself on the next scene change.
-                if (ClientGame.Instance.LocalPlayer.IsGameHost && PhotonNetwork.CountOfPlayersInRooms > 1 &&
-                    PhotonNetwork.CurrentRoom != null &&
+                if (ClientGame.Instance.LocalPlayer.IsGameHost &&
+                    PhotonNetwork.CurrentRoom != null && PhotonNetwork.CurrentRoom.PlayerCount > 1 &&
                     PhotonNetwork.CurrentRoom.IsVisible)
                 {
                     GameObject leaveGameScreen =
@@ -117,23 +117,22 @@ public class EscapeMenu : MenuScreen
                     return;
                 }
                 
-                // A practice session is ended before returning home.
+                // A practice session is ended before returning home. The menu closes first, as its
+                // exit switches to in-game and stops its coroutines.
                 if (PracticeManager.IsACurrentSession)
                 {
                     PracticeManager.EndSession();
+                    RequestExitMenu();
                     ClientGame.Instance.ChangeState(StateHomeRoom.Instance);
                     StartCoroutine(ClientGame.Instance.CurrentPlayerState.TryChangingMasterSceneAndWait(
                         StaticEnumerations.Scene.HomeRoom));
-                    RequestExitMenu();
                     return;
                 }
                 
+                RequestExitMenu();
                 ClientGame.Instance.ChangeState(StateHomeRoom.Instance);
                 StartCoroutine(ClientGame.Instance.CurrentPlayerState.TryChangingMasterSceneAndWait(
                     StaticEnumerations.Scene.HomeRoom));
-
-
-                RequestExitMenu();
             }
             else
             {
@@ -202,7 +201,7 @@ public class EscapeMenu : MenuScreen
         _rootObject.Q<Button>("resume-game").RegisterCallback<ClickEvent>((_) => RequestExitMenu());
         _rootObject.Q<Button>("resume-game-return-arrow").RegisterCallback<ClickEvent>((_) => RequestExitMenu());
 
-        _keybindLayouts.RegisterCallback<ClickEvent>((_) => { ExpandKeybindLayoutContainer(); });
+        _keybindLayouts.RegisterCallback(_expandKeybindLayoutCallback = (_) => { ExpandKeybindLayoutContainer(); });
         
         foreach (var (_, refresh) in _rootObject.QAll<RefreshableVE>())
         {
@@ -334,17 +333,16 @@ public class EscapeMenu : MenuScreen
         if (WardrobeManager.isOnTutorialTrack)
             return false;
         
-        ClientGame.Instance.LocalPlayer.LookState = LookStates.Free;
-        Applier.SaveSettingsToFileAsync();
-        
-        UIManagerBase<PlayerUIManager>.Instance.DisableUI();
-
-        // When the switch to in-game is refused, the menu stays open, but settings have already
-        // been saved and the UI disabled.
+        // When the switch to in-game is refused, the menu stays open as it was.
         if (!ClientGame.Instance.TriggerStateChange(StateInGame.Instance))
         {
             return false;
         }
+
+        ClientGame.Instance.LocalPlayer.LookState = LookStates.Free;
+        Applier.SaveSettingsToFileAsync();
+        
+        UIManagerBase<PlayerUIManager>.Instance.DisableUI();
         StopAllCoroutines();
 
         // A reopened menu starts collapsed.
@@ -418,6 +416,7 @@ public class EscapeMenu : MenuScreen
         if (_keybindLayoutExpandable)
         {
             _keybindLayouts.AddToClassList("expandable");
+            _keybindLayouts.RegisterCallback(_expandKeybindLayoutCallback);
         }
         else
         {

@@ -199,18 +199,19 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
         
         buddy.Root.OnAttached(() => Disposable.TrackDisposer(this, buddy));
         
-        // Promote and kick handlers are registered only when the panel is built by the master
-        // client.
-        if (PhotonNetwork.IsMasterClient)
+        // Promote and kick act only while this client is the master client, which it may become
+        // after the panel is built.
         {
             buddy.PromoteButton.RegisterCallback<ClickEvent>((ev) =>
             {
+                if (!PhotonNetwork.IsMasterClient) return;
                 MenuStack.Clear();
                 SetPlayerHost(player);
             });
             
             buddy.KickButton.RegisterCallback<ClickEvent>((ev) =>
             {
+                if (!PhotonNetwork.IsMasterClient) return;
                 foreach (var item in _playersContainer.Children())
                 {
                     // Clicks are blocked on every entry while the kick is pending.
@@ -224,7 +225,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void RemoveAll()
     {
-        if (PhotonNetwork.InLobby == false)
+        if (PhotonNetwork.InRoom == false)
         {
             //If a player leaves and it was the last client in the game, our player is still probably in the lobby so this whole thing is redundant.
             return;
@@ -484,6 +485,7 @@ public partial class LobbyPanel : IInRoomCallbacks, IDisposable
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Dispose()
     {
+        OnExit();
         foreach (var saved in _lobbyBuddies.ToArray())
         {
             Disposable.Dispose(saved.Value.Root);

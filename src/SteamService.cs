@@ -98,8 +98,10 @@ public class SteamService : Singleton<SteamService>
 
     public void OnGamepadInputDismissed(GamepadTextInputDismissed_t callbackData)
     {
-        // This runs on every dismissal, so the handler gets whatever text Steam returns, up to 999
+        // A cancelled input reaches no handler; a submitted one hands on Steam's text, up to 999
         // bytes.
+        if (!callbackData.m_bSubmitted)
+            return;
         SteamUtils.GetEnteredGamepadTextInput(out string pchText, 999);
 
         _textCompleted?.Invoke(pchText);
@@ -182,8 +184,7 @@ public class SteamService : Singleton<SteamService>
         }
 
         Debug.LogError("Cant Create Lobby: Steam is not initialized");
-        // No code here keeps or settles this promise.
-        return new Promise();
+        return Promise.Rejected(new Exception("Cant Create Lobby: Steam is not initialized"));
     }
 
     /// <summary>
@@ -481,7 +482,7 @@ public class SteamService : Singleton<SteamService>
             return;
 
         Debug.LogWarning("Resetting Achievements");
-        SteamUserStats.ResetAllStats(false);
+        SteamUserStats.ResetAllStats(true);
         StoreStats();
     }
 

@@ -34,6 +34,13 @@ namespace RSG
 
         public PromiseState CurState { get; private set; }
 
+        public static IPromise Rejected(Exception ex)
+        {
+            var promise = new Promise();
+            promise.Reject(ex);
+            return promise;
+        }
+
         public void Resolve() => Settle(PromiseState.Resolved, null);
         public void Reject(Exception ex) => Settle(PromiseState.Rejected, ex);
 

@@ -113,16 +113,17 @@ public class HudTests : EngineTest
     }
 
     [Fact]
-    public void BoundLabelsShowBiomassWhileAnimating()
+    public void BoundLabelsShowBiomassAndEfficiencyWhileAnimating()
     {
         var hud = Hud();
         Assert.Equal("0", hud._biomass.text);
         Assert.Equal("0.0%", hud._efficiency.text);
+        _pod.EfficiencyPercent = 42;
         _pod.Enter(_player);
         _pod.AddBiomass(7);
         RunFrames(1);
         Assert.Equal("7", hud._biomass.text);
-        Assert.Equal("700.0%", hud._efficiency.text);
+        Assert.Equal("42.0%", hud._efficiency.text);
     }
 
     [Fact]

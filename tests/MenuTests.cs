@@ -131,6 +131,7 @@ public class MenuTests : EngineTest
         Assert.Equal("HomeRoom", SceneManager.GetActiveScene().name);
         Assert.False(OverlayManager.Instance.LeaveGameScreenOverlay.activeSelf);
         Assert.Equal(0, MenuStack.Count);
+        Assert.Same(StateHomeRoom.Instance, ClientGame.Instance.CurrentPlayerState);
     }
 
     [Fact]
@@ -227,6 +228,7 @@ public class MenuTests : EngineTest
         var players = Q("lobby-panel__player-container");
         Object.Destroy(_menu.gameObject);
         Assert.Empty(players.Children());
+        FMODVicePresident.Instance.SpeechStateChanged(Me, true);
     }
 
     [Fact]
@@ -269,12 +271,29 @@ public class MenuTests : EngineTest
         Assert.Same(def, PhotonNetwork.MasterClient);
         Assert.Equal(0, MenuStack.Count);
         Assert.Same(StateInGame.Instance, ClientGame.Instance.CurrentPlayerState);
-        PhotonHost.Leave(def);
         Show();
+        Entry(Me).Q("lobby-buddy__kick").SendEvent(new ClickEvent());
+        RunFrames(1);
+        Assert.True(PhotonNetwork.InRoom);
+        PhotonHost.Leave(def);
         Entry(Me).Q("lobby-buddy__kick").SendEvent(new ClickEvent());
         RunFrames(1);
         Assert.False(PhotonNetwork.InRoom);
         Assert.Same(StateHomeRoom.Instance, ClientGame.Instance.CurrentPlayerState);
+    }
+
+    [Fact]
+    public void RemoveAllRebuildsTheRosterOnlyInARoom()
+    {
+        Show();
+        PhotonHost.Join("Def", Aio("def"));
+        var entry = Entry("def");
+        _menu._lobbyPanel.RemoveAll();
+        Assert.Equal(new[] { Me, "def" }, Q("lobby-panel__player-container").Children().Select(e => e.name));
+        Assert.NotSame(entry, Entry("def"));
+        PhotonNetwork.LeaveRoom();
+        _menu._lobbyPanel.RemoveAll();
+        Assert.NotNull(Entry("def"));
     }
 
     [Fact]

@@ -48,7 +48,7 @@ public class SteamTests : EngineTest
         Assert.Equal("k_EResultFail", error);
 
         SteamManager.Instance.Dispose();
-        Assert.Equal(PromiseState.Pending, _steam.CreateLobby().CurState);
+        Assert.Equal(PromiseState.Rejected, _steam.CreateLobby().CurState);
         Assert.Contains("Cant Create Lobby: Steam is not initialized", Logs);
     }
 
@@ -166,6 +166,10 @@ public class SteamTests : EngineTest
         SteamHost.StoreStatsSucceeds = false;
         _steam.StoreStats();
         Assert.False(_steam.statStoreInProgress);
+        _steam.MarkAchievementComplete("ACH_WIN");
+        _steam.ResetAchievements();
+        Assert.Equal(0, _steam.GetStatProgress("KILLS"));
+        Assert.False(_steam.IsAchievementComplete("ACH_WIN"));
     }
 
     [Fact]

@@ -94,8 +94,6 @@ namespace Photon.Pun
         public static bool InRoom => CurrentRoom != null;
         public static bool InLobby => IsConnected && !InRoom && !OfflineMode;
         public static bool IsMasterClient => LocalPlayer != null && MasterClient == LocalPlayer;
-        // The players in all rooms of the application; this client knows only its own room.
-        public static int CountOfPlayersInRooms => CurrentRoom?.PlayerCount ?? 0;
 
         public static bool OfflineMode
         {

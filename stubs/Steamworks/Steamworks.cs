@@ -33,7 +33,7 @@ namespace Steamworks
     public struct LobbyCreated_t { public EResult m_eResult; }
     public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; }
     public struct GameOverlayActivated_t { public byte m_bActive; }
-    public struct GamepadTextInputDismissed_t { }
+    public struct GamepadTextInputDismissed_t { public bool m_bSubmitted; }
     public struct UserStatsStored_t { }
     public struct UserAchievementStored_t { }
     public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
@@ -336,7 +336,7 @@ namespace Steamworks
         public static void SubmitText(string text)
         {
             enteredText = text.Length > textCharMax ? text.Substring(0, (int)textCharMax) : text;
-            Post(new GamepadTextInputDismissed_t());
+            Post(new GamepadTextInputDismissed_t { m_bSubmitted = true });
         }
 
         public static void CancelText()

@@ -38,8 +38,10 @@ namespace UnityEngine.UIElements
     {
         readonly List<(Delegate callback, bool trickleDown, Type type, Action<EventBase> invoke)> _callbacks = new();
 
+        // A callback already registered for the phase is not added again, as in Unity.
         public void RegisterCallback<TEventType>(EventCallback<TEventType> callback, TrickleDown useTrickleDown = TrickleDown.NoTrickleDown) where TEventType : EventBase<TEventType>, new()
         {
+            if (_callbacks.Exists(c => Equals(c.callback, callback) && c.trickleDown == (useTrickleDown == TrickleDown.TrickleDown))) return;
             _callbacks.Add((callback, useTrickleDown == TrickleDown.TrickleDown, typeof(TEventType), e => callback((TEventType)e)));
         }
 
